@@ -115,7 +115,7 @@ public class AppEventCommonParameters
                 foreach (TileSheetCustomData td in MonoSingleton<TileData>.Inst.dicTileSheetData.Values)
                 {
                     // Only tiles whose unlock type is Free are counted.
-                    if (td.LockType == TileData.UnlockType.Free)
+                    if (td.LockType == TileData.TileLockType.Free)
                     {
                         unlockedTilesCount++;
                     }

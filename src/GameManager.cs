@@ -208,7 +208,7 @@ public class GameManager : MonoSingleton<GameManager>
                     if (MonoSingleton<SongParser>.Inst.IsEndOfSong(createdNoteRow) && MonoSingleton<SongParser>.Inst.loop == 1)
                     {
                         isBonusPlaying = true;
-
+                        yield return StartCoroutine(ProcessBonusTime());
                         isBonusPlaying = false;
 
                         IntervalOfCreatingTime = GetDurationOfSingleNote(curBPM);
@@ -233,6 +233,7 @@ public class GameManager : MonoSingleton<GameManager>
                     lastTileGeneratedPosition += ShowingTimePerTile;
 
                     GameObject clone = SpawnString.Spawn(SpawnStringType.TileRow);
+                    clone.transform.SetParent(tileRowContainer);
                     clone.transform.localPosition = zero;
                     clone.transform.localScale = one;
 
@@ -622,6 +623,7 @@ public class GameManager : MonoSingleton<GameManager>
         }
 
         GameObject clone = SpawnString.Spawn(SpawnStringType.TileRow);
+        clone.transform.SetParent(tileRowContainer);
         clone.transform.localPosition = new Vector3(0, tileRowBaseTile.transform.localPosition.y - ShowingTimePerTile);
         clone.transform.localScale = one;
 
@@ -670,6 +672,7 @@ public class GameManager : MonoSingleton<GameManager>
         }
 
         GameObject clone = SpawnString.Spawn(SpawnStringType.TileRow);
+        clone.transform.SetParent(tileRowContainer);
         clone.transform.localPosition = new Vector3(0, tileRowBaseTile.transform.localPosition.y - ShowingTimePerTile);
         clone.transform.localScale = one;
 

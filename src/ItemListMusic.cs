@@ -185,7 +185,7 @@ Object.Destroy(base.gameObject);
 public void OnPressButtonUnlockAd()
 {
 SoundSFX.Play(SFXIndex.Click);
-if (MonoSingleton<IRVManager>.Inst.CurrentNetStatus == IRVManager.NetworkStatus.OFF)
+if (MonoSingleton<IRVManager>.Inst.CurrentNetStatus == NetworkReachability.NotReachable)
 {
 MonoSingleton<PopupManager>.Inst.Open(PopupType.PopupNetworkOffline);
 return;
@@ -209,7 +209,7 @@ UnlockMusic(false);
 else
 {
 AppEventManager.m_TempBox.jewelCategory = AppEventManager.NeededJewelsForWhat.Unlock_Song;
-MonoSingleton<PlayerDataManager>.Inst.OpenJewelShopPopup();
+MonoSingleton<PlayerDataManager>.Inst.OpenJewelShopPopup(true);
 }
 }
 private void UnlockMusic(bool isReviveForAd)

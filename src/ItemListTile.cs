@@ -65,7 +65,7 @@ public class ItemListTile : MonoBehaviour
     public void OnPressAD()
     {
         SoundSFX.Play(SFXIndex.Click);
-        if (MonoSingleton<IRVManager>.Inst.CurrentNetStatus == IRVManager.NetWorkStatus.Off)
+        if (MonoSingleton<IRVManager>.Inst.CurrentNetStatus == NetworkReachability.NotReachable)
         {
             MonoSingleton<PopupManager>.Inst.Open(PopupType.PopupNetworkOffline);
         }
@@ -89,7 +89,7 @@ public class ItemListTile : MonoBehaviour
         else
         {
             AppEventManager.m_TempBox.jewelCategory = AppEventManager.NeededJewelsForWhat.Unlock_Tile;
-            MonoSingleton<PlayerDataManager>.Inst.OpenJewelShopPopup();
+            MonoSingleton<PlayerDataManager>.Inst.OpenJewelShopPopup(true);
         }
     }
 

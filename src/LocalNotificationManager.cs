@@ -39,6 +39,10 @@ public class LocalNotificationManager : MonoSingleton<LocalNotificationManager>
 
     void SetNotification()
     {
+        // Comeback reminders, 48 and 72 hours after leaving.
+        string title = LocalizingStringManager.Inst.GetLangValue("APP_NAME");
+        ScheduleNotification(0, title, title, GetNotiString(), 48 * 60 * 60);
+        ScheduleNotification(1, title, title, GetNotiString(), 72 * 60 * 60);
     }
 
 

@@ -111,7 +111,7 @@ public class PlayerDataManager : MonoSingleton<PlayerDataManager>
             PlayerPrefsX.SetInt(KEY_TILE_INDEX, TileIndex);
         }
         VIP = ObscuredPrefs.GetBool(KEY_VIP, false);
-        IsOnSoundEffect = true;
+        IsOnSoundEffect = PlayerPrefsX.GetBool(KEY_OPTION_SOUND_EFFECT, true);
         SoundManager.Instance.offTheSFX = !IsOnSoundEffect;
 
         TotalPlayCount = PlayerPrefsX.GetInt(KEY_PLAY_COUNT, 0);

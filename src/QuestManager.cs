@@ -59,7 +59,14 @@ public enum QuestClearType
     /// </summary>
     MISSION_PACK_PREVIEW,
 
-    SHARE_WITH_FRIENDS
+    SHARE_WITH_FRIENDS,
+
+    PLAY_SONG_NORMAL,
+    PLAY_SONG_HARD,
+    GET_SONG_STAR_COUNT,
+    GET_SONG_CROWN_COUNT,
+
+    PLAY_SONG = PLAY
 }
 
 /// <summary>

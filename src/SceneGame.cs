@@ -14,7 +14,7 @@ public class SceneGame : SceneClass
 	public override IEnumerator OnSceneShow()
 	{
 		// Sent on every show of this scene, not only the first.
-		MonoSingleton<AppEventManager>.Inst.SendAppEventInitialLaunchFunnel(AppEventManager.InitialLaunchFunnel.Start_Tutorial_Level);
+		MonoSingleton<AppEventManager>.Inst.SendAppEventInitialLaunchFunnel((int)AppEventManager.InitialLaunchFunnelSteps._04EnteredFirstGamePlayScreen);
 		// The banner stays hidden while playing; the lobby shows it again.
 		AdNetworkManager.Inst.HideBanner();
 		return base.OnSceneShow();

@@ -28,11 +28,12 @@ public class SceneLobby : SceneClass
     {
         if (PlayerPrefsX.GetInt(KEY_GDPR_NOTICE, 0) == 0)
         {
+            MonoSingleton<PopupManager>.Inst.Open(PopupType.PopupGDPR, null, null, CheckGDPRNotice);
         }
 
         // The version check runs only when coming from the title scene. The current version is
         // stored afterwards, so the updated-song flag is raised once per new version.
-        if(MonoSingleton<SceneControlManager>.Inst.OldSceneType == SceneType.Title)
+        if(MonoSingleton<SceneControlManager>.Inst.OldSceneType == SceneType.FirstLoad)
         {
             string appVersion = PlayerPrefs.GetString("PrevAppVersion", string.Empty);
             if (appVersion == string.Empty || appVersion != GlobalSetting.ConfigData.AppVersion)
@@ -43,7 +44,7 @@ public class SceneLobby : SceneClass
 
         if (MonoSingleton<SceneControlManager>.Inst.OldSceneType == SceneType.Game)
         {
-            MonoSingleton<AppEventManager>.Inst.SendAppEventInitialLaunchFunnel(AppEventManager.InitialLaunchFunnel.Back_To_Home);
+            MonoSingleton<AppEventManager>.Inst.SendAppEventInitialLaunchFunnel((int)AppEventManager.InitialLaunchFunnelSteps._07BackToLobby);
 
             // Equals 1 only on the first return from a game, because the count rises after each
             // lobby show.
@@ -59,7 +60,7 @@ public class SceneLobby : SceneClass
         }
         else //게임 씬에서 로비씬으로 들어왔을때는 체크 안함
         {
-            MonoSingleton<AppEventManager>.Inst.SendAppEventInitialLaunchFunnel(AppEventManager.InitialLaunchFunnel.Home_Screen);
+            MonoSingleton<AppEventManager>.Inst.SendAppEventInitialLaunchFunnel((int)AppEventManager.InitialLaunchFunnelSteps._02FirstGameScreenIsDisplayed);
 
             if (UIManager.GetCurrentPeriodEvent() == PeriodEvent.Christmas)
                 SoundSFX.Play(SFXIndex.LobbySignalChristmas);

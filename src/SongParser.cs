@@ -52,9 +52,9 @@ public class SongParser : MonoSingleton<SongParser>
 
         JSONNode midi = null;
 
-        if (inputField && File.Exists(Application.dataPath + "\\Resources\\" + inputField.text + ".txt"))
+        if (inputField && File.Exists(Path.Combine(Application.dataPath, "Resources", inputField.text + ".txt")))
         {
-            midi = JSON.Parse(File.ReadAllText(Application.dataPath + "\\Resources\\" + inputField.text + ".txt"));
+            midi = JSON.Parse(File.ReadAllText(Path.Combine(Application.dataPath, "Resources", inputField.text + ".txt")));
         }
 
         if (midi == null)

@@ -29,7 +29,25 @@ public enum SFXIndex
     START_CAT_5, START_CAT_6, START_CAT_7, START_DOG_2, START_DOG_3, START_CAT_8,
     START_BIRD,
     SIGNAL,
-    SIGNALL_XMAS
+    SIGNALL_XMAS,
+
+    // Names the game plays under, joined to the clips above.
+    Click = COMMON_CLICK,
+    GamePlayInLobby = LOBBY_PLAY,
+    UseJewelInLobby = LOBBY_MINUS_JEWEL,
+    UseJewelInGame = LOBBY_MINUS_JEWEL,
+    GetJewelInShop2 = LOBBY_PLUS_JEWEL_2,
+    ResultPopupDefault = RESULT_POPUP_DEFAULT,
+    ResultPopup_RankIcon_1 = RESULT_POPUP_STAR_1,
+    ResultPopup_RankIcon_4 = RESULT_POPUP_CROWN_1,
+    LobbySignal = SIGNAL,
+    LobbySignalChristmas = SIGNALL_XMAS,
+    BonusTimeStart = INGAME_START_BOARD_FLIP,
+    GetBonusJewel = INGAME_RANDOM_BOARD_FLIP,
+    ClickNote1 = START_CAT,
+    Block1 = START_CAT,
+    GameStartButton_0 = START_CAT,
+    Fail = INGAME_POPUP_REVIVE
 }
 
 /// <summary>

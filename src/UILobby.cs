@@ -71,6 +71,7 @@ public class UILobby : MonoBehaviour
 
 	public void OnPressCrossPromotionIcon()
 	{
+		MonoSingleton<PopupManager>.Inst.Open(PopupType.PopupCrossPromotion2);
 	}
 
 	public void OnPressButtonBuyVIPPackage()

@@ -64,7 +64,7 @@ public class UIPopupBuyAdFree : Popup
     {
         SoundSFX.Play(SFXIndex.Click);
 
-        if(MonoSingleton<IRVManager>.Inst.CurrentNetStatus == IRVManager.NetWorkStatus.Off)
+        if(MonoSingleton<IRVManager>.Inst.CurrentNetStatus == NetworkReachability.NotReachable)
         {
             MonoSingleton<PopupManager>.Inst.Open(PopupType.PopupNetworkOffline);
         }

@@ -173,7 +173,7 @@ public class UIPopupContinueGame : Popup
             StopCoroutine(decreaseTime);
         }
 
-        if (MonoSingleton<IRVManager>.Inst.CurrentNetStatus == IRVManager.NetStatus.NetInactive)
+        if (MonoSingleton<IRVManager>.Inst.CurrentNetStatus == NetworkReachability.NotReachable)
         {
             MonoSingleton<PopupManager>.Inst.Open(PopupType.PopupNetworkOffline, null, null, DecreaseTime);
         }
@@ -207,7 +207,7 @@ public class UIPopupContinueGame : Popup
         else
         {
             AppEventManager.m_TempBox.jewelCategory = AppEventManager.NeededJewelsForWhat.Continue;
-            MonoSingleton<PlayerDataManager>.Inst.OpenJewelShopPopup(fromHere: true, openCallback: () => DecreaseTime());
+            MonoSingleton<PlayerDataManager>.Inst.OpenJewelShopPopup(true, () => DecreaseTime());
 
             // Timer halts while the shop is open and restarts through the shop's open callback.
             if (decreaseTime != null)

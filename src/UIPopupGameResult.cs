@@ -89,16 +89,15 @@ public class UIPopupGameResult : Popup {
 
         MonoSingleton<QuestManager>.Inst.ClearQuest(QuestClearType.PLAY_SONG);
 
-        if (gameMode == GameManager.GameMode.NORMAL)
+        if (gameMode == GameManager.GameMode.Normal)
             MonoSingleton<QuestManager>.Inst.ClearQuest(QuestClearType.PLAY_SONG_NORMAL);
         else
             MonoSingleton<QuestManager>.Inst.ClearQuest(QuestClearType.PLAY_SONG_HARD);
 
-        // Stars report tier+1 (1-3) and crowns report tier-2. Tier 3 matches neither branch, so
-        // one crown clears no count quest.
+        // Stars report tier+1 (1-3) and crowns report tier-2 (1-3).
         if (Tier > -1 && Tier < 3)
             MonoSingleton<QuestManager>.Inst.ClearQuest(QuestClearType.GET_SONG_STAR_COUNT, Tier + 1);
-        else if(Tier > 3)
+        else if(Tier > 2)
             MonoSingleton<QuestManager>.Inst.ClearQuest(QuestClearType.GET_SONG_CROWN_COUNT, Tier - 2);
 
         StartCoroutine(NumberAnimation(textScore, Score));
@@ -241,7 +240,7 @@ public class UIPopupGameResult : Popup {
     {
         SoundSFX.Play(SFXIndex.Click);
 
-        if(IRVManager.NetStatus.NO_CONNECTION == MonoSingleton<IRVManager>.Inst.CurrentNetStatus)
+        if(NetworkReachability.NotReachable == MonoSingleton<IRVManager>.Inst.CurrentNetStatus)
         {
             MonoSingleton<PopupManager>.Inst.Open(PopupType.PopupNetworkOffline);
         }
@@ -380,7 +379,7 @@ public class UIPopupGameResult : Popup {
     {
         SoundSFX.Play(SFXIndex.Click);
 
-        if(IRVManager.NetStatus.NO_CONNECTION == MonoSingleton<IRVManager>.Inst.CurrentNetStatus)
+        if(NetworkReachability.NotReachable == MonoSingleton<IRVManager>.Inst.CurrentNetStatus)
         {
             MonoSingleton<PopupManager>.Inst.Open(PopupType.PopupNetworkOffline);
             return;

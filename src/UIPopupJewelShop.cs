@@ -56,7 +56,7 @@ public class UIPopupJewelShop : Popup {
 	{
 		SoundSFX.Play(SFXIndex.Click);
 
-        if(IRVManager.NetStatus.NO_CONNECTION == MonoSingleton<IRVManager>.Inst.CurrentNetStatus)
+        if(NetworkReachability.NotReachable == MonoSingleton<IRVManager>.Inst.CurrentNetStatus)
         {
             MonoSingleton<PopupManager>.Inst.Open(PopupType.PopupNetworkOffline);
         }
@@ -75,7 +75,7 @@ public class UIPopupJewelShop : Popup {
     {
         SoundSFX.Play(SFXIndex.Click);
 
-        if(IRVManager.NetStatus.NO_CONNECTION == MonoSingleton<IRVManager>.Inst.CurrentNetStatus)
+        if(NetworkReachability.NotReachable == MonoSingleton<IRVManager>.Inst.CurrentNetStatus)
         {
             MonoSingleton<PopupManager>.Inst.Open(PopupType.PopupNetworkOffline);
         }
@@ -192,5 +192,6 @@ public class UIPopupJewelShop : Popup {
 
 	private void OnPressRestorePurchaseOKButton()
 	{
+		MonoSingleton<IAPManager>.Inst.RestorePurchases();
 	}
 }

@@ -55,7 +55,7 @@ public class UIPopupJewelShopDiscount : Popup
 	public void OnPressPurchaseButton(int index)
 	{
 		SoundSFX.Play(SFXIndex.Click, false, 0f, null);
-		if (MonoSingleton<IRVManager>.Inst.CurrentNetStatus == IRVManager.NetStatus.Offline)
+		if (MonoSingleton<IRVManager>.Inst.CurrentNetStatus == NetworkReachability.NotReachable)
 		{
 			MonoSingleton<PopupManager>.Inst.Open(PopupType.PopupNetworkOffline, null, null, null);
 		}
@@ -72,7 +72,7 @@ public class UIPopupJewelShopDiscount : Popup
 	public void OnPressShowAd()
 	{
 		SoundSFX.Play(SFXIndex.Click, false, 0f, null);
-		if (MonoSingleton<IRVManager>.Inst.CurrentNetStatus == IRVManager.NetStatus.Offline)
+		if (MonoSingleton<IRVManager>.Inst.CurrentNetStatus == NetworkReachability.NotReachable)
 		{
 			MonoSingleton<PopupManager>.Inst.Open(PopupType.PopupNetworkOffline, null, null, null);
 		}
@@ -168,5 +168,6 @@ public class UIPopupJewelShopDiscount : Popup
 
 	private void OnPressRestorePurchaseOKButton()
 	{
+		MonoSingleton<IAPManager>.Inst.RestorePurchases();
 	}
 }

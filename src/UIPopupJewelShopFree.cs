@@ -21,7 +21,7 @@ public class UIPopupJewelShopFree : Popup
 	public void OnPressShowAd()
 	{
 		SoundSFX.Play(SFXIndex.Click, false, 0f, null);
-		if (MonoSingleton<IRVManager>.Inst.CurrentNetStatus == IRVManager.NetStatus.Offline)
+		if (MonoSingleton<IRVManager>.Inst.CurrentNetStatus == NetworkReachability.NotReachable)
 		{
 			MonoSingleton<PopupManager>.Inst.Open(PopupType.PopupNetworkOffline, null, null, null);
 		}

@@ -77,7 +77,7 @@ public class UIPopupPeriodEvent : Popup
 		{
 			this.TextRewardJewel.text = this.RewardJewelCount.ToString();
 		}
-		Product product = MonoSingleton<IAPManager>.Inst.GetProduct(11 + (int)this.periodEvent - 1);
+		Product product = MonoSingleton<IAPManager>.Inst.GetProduct(11 + (int)this.periodEvent - 2);
 		if (product != null)
 		{
 			float num = (float)product.metadata.localizedPrice / ((100f - this.DiscountRate) / 100f);
@@ -109,13 +109,13 @@ public class UIPopupPeriodEvent : Popup
 	public void OnEventPressBuy()
 	{
 		SoundSFX.Play(SFXIndex.Click, false, 0f, null);
-		if (MonoSingleton<IRVManager>.Inst.CurrentNetStatus == IRVManager.NetStatus.Offline)
+		if (MonoSingleton<IRVManager>.Inst.CurrentNetStatus == NetworkReachability.NotReachable)
 		{
 			MonoSingleton<PopupManager>.Inst.Open(PopupType.PopupNetworkOffline, null, null, null);
 		}
 		else
 		{
-			this.buyingItemIndex = 11 + (int)this.periodEvent - 1;
+			this.buyingItemIndex = 11 + (int)this.periodEvent - 2;
 			if (MonoSingleton<IAPManager>.Inst.BuyProduct(this.buyingItemIndex, new Action<PurchaseEventArgs>(this.SuccessPurchase), new Action<PurchaseFailureReason>(this.OnPurchaseFailed)))
 			{
 				MonoSingleton<UIManager>.Inst.ShowLoading();

@@ -69,7 +69,7 @@ public class UITopMenu : MonoSingleton<UITopMenu>
             return;
         }
 
-        if (MonoSingleton<IRVManager>.Inst.CurrentNetStatus == IRVManager.NetworkStatus.OFF)
+        if (MonoSingleton<IRVManager>.Inst.CurrentNetStatus == NetworkReachability.NotReachable)
         {
             MonoSingleton<PopupManager>.Inst.Open(PopupType.PopupNetworkOffline);
         }

@@ -515,7 +515,11 @@ namespace UnityEngine
         static Object Placeholder(Component owner, Type type, string name, int depth)
         {
             if (type == typeof(Sprite) || type == typeof(Font) || type == typeof(AudioClip))
-                return (Object)Activator.CreateInstance(type);
+            {
+                var asset = (Object)Activator.CreateInstance(type);
+                asset.name = name;
+                return asset;
+            }
             if (type == typeof(Texture2D) || type == typeof(Texture)) return new Texture2D(2, 2) { name = name };
             if (type != typeof(GameObject) && (!typeof(Component).IsAssignableFrom(type) || type.IsAbstract)) return null;
             var child = new GameObject(name);

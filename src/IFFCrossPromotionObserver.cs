@@ -1,0 +1,7 @@
+/// <summary>
+/// Told by FFCrossPromotion once its images are ready.
+/// </summary>
+public interface IFFCrossPromotionObserver
+{
+    void SetImage();
+}
