@@ -46,6 +46,7 @@ namespace UnityEngine
         static readonly HashSet<GameObject> pendingInit = new HashSet<GameObject>();
         static readonly Dictionary<GameObject, int> placeholderDepth = new Dictionary<GameObject, int>();
         static int assetBuilding;
+        static bool inFrame;
         static string pendingScene;
         static Scene activeScene = new Scene("Untitled");
 
@@ -71,6 +72,7 @@ namespace UnityEngine
             Time.now = 0;
             Time.frames = 0;
             Time.timeScale = 1f;
+            inFrame = false;
             Random.rng = new System.Random(0);
             Input.keyUp = KeyCode.None;
             Input.touched = false;
@@ -115,10 +117,15 @@ namespace UnityEngine
 
         // ---- the frame ----------------------------------------------------------------------
 
+        // Commands run between frames count as input to the next frame, as touches do in the engine.
+        static int CurrentFrame { get { return inFrame ? Time.frames : Time.frames + 1; } }
+        static double CurrentTime { get { return inFrame ? Time.now : Time.now + Time.deltaTime; } }
+
         public static void Frame()
         {
             Time.frames++;
             Time.now += Time.deltaTime;
+            inFrame = true;
             foreach (Behaviour b in behaviours.ToArray())
             {
                 if (b.destroyed || !b.awoken || b.started || !b.isActiveAndEnabled || !(b is MonoBehaviour)) continue;
@@ -144,6 +151,7 @@ namespace UnityEngine
             behaviours.RemoveAll(b => b.destroyed);
             Input.keyUp = KeyCode.None;
             Input.touched = false;
+            inFrame = false;
         }
 
         public static void PressKey(KeyCode key) { Input.keyUp = key; }
@@ -271,7 +279,7 @@ namespace UnityEngine
 
         internal static void ScheduleDestroy(Object obj, float delay)
         {
-            pendingDestroys.Add(new KeyValuePair<Object, double>(obj, Time.now + delay));
+            pendingDestroys.Add(new KeyValuePair<Object, double>(obj, CurrentTime + delay));
         }
 
         internal static void DestroyNow(Object obj)
@@ -621,8 +629,8 @@ namespace UnityEngine
                     continue;
                 }
                 c.waitFor = current;
-                c.yieldFrame = Time.frames;
-                if (current is WaitForSeconds wait) c.resumeAt = Time.now + wait.seconds;
+                c.yieldFrame = CurrentFrame;
+                if (current is WaitForSeconds wait) c.resumeAt = CurrentTime + wait.seconds;
                 return;
             }
         }

@@ -1,7 +1,10 @@
 using System;
+using System.Collections;
+using System.Collections.Generic;
 using System.IO;
 using System.Linq;
 using System.Reflection;
+using System.Runtime.CompilerServices;
 using UnityEngine;
 using Xunit;
 
@@ -14,6 +17,54 @@ namespace Game.Tests
     /// </summary>
     static class TestGame
     {
+        static readonly string[] EngineNamespaces = { "UnityEngine", "UnityEngine.UI", "UnityEngine.EventSystems", "UnityEngine.Events", "UnityEngine.SceneManagement", "UnityEngine.SocialPlatforms" };
+
+        // The statics of the game and the stand-ins as a new process has them (the engine resets
+        // its own): initial values, with whether a collection started empty.
+        static readonly List<Tuple<FieldInfo, object, bool>> initialStatics = Snapshot();
+
+        static List<Tuple<FieldInfo, object, bool>> Snapshot()
+        {
+            var list = new List<Tuple<FieldInfo, object, bool>>();
+            foreach (Assembly assembly in new[] { typeof(GameManager).Assembly, typeof(EngineHost).Assembly })
+                foreach (Type type in assembly.GetTypes())
+                {
+                    if (type.ContainsGenericParameters || EngineNamespaces.Contains(type.Namespace)) continue;
+                    RuntimeHelpers.RunClassConstructor(type.TypeHandle);
+                    foreach (FieldInfo f in type.GetFields(BindingFlags.Static | BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.DeclaredOnly))
+                        if (!f.IsLiteral)
+                        {
+                            object value = f.GetValue(null);
+                            list.Add(Tuple.Create(f, value, value is ICollection c && c.Count == 0));
+                        }
+                }
+            return list;
+        }
+
+        static void ResetStatics()
+        {
+            foreach (var initial in initialStatics)
+            {
+                FieldInfo f = initial.Item1;
+                object value = initial.Item2;
+                bool emptyCollection = initial.Item3;
+                if (f.IsInitOnly)
+                {
+                    if (emptyCollection && f.GetValue(null) is IList list) list.Clear();
+                    else if (emptyCollection && f.GetValue(null) is IDictionary map) map.Clear();
+                }
+                else if (value == null || value is ValueType || value is string || value is Delegate || !(emptyCollection || IsOwnType(value.GetType())))
+                    f.SetValue(null, value);
+                else
+                    f.SetValue(null, Activator.CreateInstance(value.GetType(), true));
+            }
+        }
+
+        static bool IsOwnType(Type type)
+        {
+            return type.Assembly == typeof(GameManager).Assembly || type.Assembly == typeof(EngineHost).Assembly;
+        }
+
         public static string DataPath { get; private set; }
 
         public static void Boot(string scene = "FirstLoad", string dataPath = null, SystemLanguage language = SystemLanguage.English,
@@ -26,11 +77,7 @@ namespace Game.Tests
             EngineHost.Offline = offline;
             EngineHost.StubServer = stubServer;
             EngineHost.LogSink = null;
-            // A new process starts with fresh statics: the game's and the stand-ins'.
-            foreach (Assembly assembly in new[] { typeof(GameManager).Assembly, typeof(EngineHost).Assembly })
-                foreach (Type type in assembly.GetTypes())
-                    if (!type.ContainsGenericParameters && type.TypeInitializer != null && !(type.Namespace ?? "").StartsWith("UnityEngine"))
-                        type.TypeInitializer.Invoke(null, null);
+            ResetStatics();
             Player.Program.Boot(scene);
         }
 
