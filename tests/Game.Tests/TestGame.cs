@@ -68,12 +68,12 @@ namespace Game.Tests
         public static string DataPath { get; private set; }
 
         public static void Boot(string scene = "FirstLoad", string dataPath = null, SystemLanguage language = SystemLanguage.English,
-            bool offline = false, string stubServer = null)
+            bool offline = false, string stubServer = null, RuntimePlatform platform = RuntimePlatform.Android)
         {
             DataPath = dataPath ?? Directory.CreateTempSubdirectory("game-test-").FullName;
             EngineHost.PersistentDataPath = DataPath;
             EngineHost.Language = language;
-            EngineHost.Platform = RuntimePlatform.Android;
+            EngineHost.Platform = platform;
             EngineHost.Offline = offline;
             EngineHost.StubServer = stubServer;
             EngineHost.LogSink = null;
@@ -105,6 +105,18 @@ namespace Game.Tests
             Frames((int)Math.Round(seconds * 60f));
         }
 
+        /// <summary>Runs frames, in real time too, until a web answer has arrived.</summary>
+        public static void Until(Func<bool> condition, float timeoutSeconds = 10f)
+        {
+            var clock = System.Diagnostics.Stopwatch.StartNew();
+            while (!condition())
+            {
+                Assert.True(clock.Elapsed.TotalSeconds < timeoutSeconds, "timed out waiting");
+                System.Threading.Thread.Sleep(5);
+                Frames(1);
+            }
+        }
+
         public static T Find<T>() where T : UnityEngine.Object
         {
             return UnityEngine.Object.FindObjectOfType<T>();
@@ -113,6 +125,17 @@ namespace Game.Tests
         public static T Popup<T>() where T : Popup
         {
             return MonoSingleton<PopupManager>.Inst.CurrentPopup as T;
+        }
+
+        public static PopupType[] OpenPopups()
+        {
+            return UnityEngine.Object.FindObjectsOfType<Popup>().Select(p => p.popupType).ToArray();
+        }
+
+        public static void Back()
+        {
+            EngineHost.PressKey(KeyCode.Escape);
+            Frames(1);
         }
 
         /// <summary>Closes the popups the lobby opened at its show.</summary>
