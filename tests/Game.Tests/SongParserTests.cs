@@ -15,14 +15,14 @@ namespace Game.Tests
 
             parser.ParseTheSong(music.musicFile, music);
 
-            Assert.Equal(new[] { 5, 9, 15, 20, 30, 45 }, parser.listScoreByEachTier);
+            Assert.Equal(new[] { 3, 14, 26, 29, 52, 78 }, parser.listScoreByEachTier);
             Assert.Equal(3, parser.listUpgradePointOfTier.Count);
             Assert.Equal(120, parser.bpm);
             Assert.Equal(150, parser.rushBPM);
-            Assert.Equal(5.5, parser.durationOfSong);
+            Assert.Equal(13.0, parser.durationOfSong);
             Assert.Single(parser.GetChords(0));
-            Assert.Equal(3, parser.GetChords(14).Single().SizeOfTile);
-            Assert.Null(parser.GetChords(15));
+            Assert.Equal(3, parser.GetChords(30).Single().SizeOfTile);
+            Assert.Null(parser.GetChords(31));
             TestGame.Seconds(0.5f);
             Assert.Equal(SceneType.Game, MonoSingleton<SceneControlManager>.Inst.CurrentSceneType);
             Assert.NotNull(TestGame.Find<GameManager>());

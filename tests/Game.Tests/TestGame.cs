@@ -105,6 +105,16 @@ namespace Game.Tests
             Frames((int)Math.Round(seconds * 60f));
         }
 
+        /// <summary>Runs frames until the condition holds, within the given game time.</summary>
+        public static void WaitFor(Func<bool> condition, float seconds)
+        {
+            for (int frame = 0; !condition(); frame++)
+            {
+                Assert.True(frame < seconds * 60f, "it did not happen in time");
+                Frames(1);
+            }
+        }
+
         /// <summary>Runs frames, in real time too, until a web answer has arrived.</summary>
         public static void Until(Func<bool> condition, float timeoutSeconds = 10f)
         {
