@@ -69,6 +69,17 @@ namespace Game.Tests
             }
         }
 
+        /// <summary>Starts the song, lets a target pass and goes to the lobby from the continue popup.</summary>
+        public static UIPopupGameResult GiveUp(int song)
+        {
+            OpenSong(song);
+            StartRow().OnPressButtonGameStart();
+            TestGame.WaitFor(() => TestGame.Popup<UIPopupContinueGame>() != null, 10f);
+            TestGame.Popup<UIPopupContinueGame>().OnPressButtonGotoLobby();
+            TestGame.Seconds(1f);
+            return TestGame.Find<UIPopupGameResult>();
+        }
+
         static bool Bonus(Tile tile)
         {
             return (bool)typeof(Tile).GetField("isBonusTile", System.Reflection.BindingFlags.Instance | System.Reflection.BindingFlags.NonPublic).GetValue(tile);
