@@ -94,11 +94,12 @@ namespace Player
             menu.effDecreaseJewel = Obj("EffDecreaseJewel", t);
             menu.objGoogleRank = Btn("GoogleRank", t, menu, "OnPressButtonRank");
 
-            GameObject bonus = Obj("JewelTimeBonus", t);
+            // The free jewel widget shows from the first result on (UIPopupGameResult turns it on).
+            GameObject bonus = Inactive(Obj("JewelTimeBonus", t));
             UIFreeJewelByTime freeJewel = bonus.AddComponent<UIFreeJewelByTime>();
             freeJewel.TextRewardJewelCount = Label("RewardJewelCount", bonus.transform);
-            freeJewel.ObjButtonFree = Btn("ButtonFree", bonus.transform, freeJewel, "OnPressViewAD");
-            freeJewel.ObjButtonRemainTime = Obj("RemainTime", bonus.transform);
+            freeJewel.ObjButtonFree = Inactive(Btn("ButtonFree", bonus.transform, freeJewel, "OnPressViewAD"));
+            freeJewel.ObjButtonRemainTime = Inactive(Obj("RemainTime", bonus.transform));
             freeJewel.TextRemainTime = Label("TextRemainTime", freeJewel.ObjButtonRemainTime.transform);
             menu.objJewelTimeBonus = bonus;
 
