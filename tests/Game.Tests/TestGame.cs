@@ -66,11 +66,14 @@ namespace Game.Tests
         }
 
         public static string DataPath { get; private set; }
+        static Action relaunch;
 
         public static void Boot(string scene = "FirstLoad", string dataPath = null, SystemLanguage language = SystemLanguage.English,
             bool offline = false, string stubServer = null, RuntimePlatform platform = RuntimePlatform.Android)
         {
             DataPath = dataPath ?? Directory.CreateTempSubdirectory("game-test-").FullName;
+            string path = DataPath;
+            relaunch = () => Boot(scene, path, language, offline, stubServer, platform);
             EngineHost.PersistentDataPath = DataPath;
             EngineHost.Language = language;
             EngineHost.Platform = platform;
@@ -88,11 +91,12 @@ namespace Game.Tests
             Seconds(3.5f);
         }
 
-        /// <summary>Quits as the app does and starts again on the same save folder.</summary>
+        /// <summary>Quits as the app does and starts again with the same settings and save folder.</summary>
         public static void Relaunch()
         {
             EngineHost.ApplicationQuit();
-            ToLobby(DataPath);
+            relaunch();
+            Seconds(3.5f);
         }
 
         public static void Frames(int count)
