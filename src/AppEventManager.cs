@@ -125,13 +125,15 @@ public class AppEventManager : MonoSingleton<AppEventManager>
     }
 
     /// <summary>
-    /// Static, so every instance shares it. Start fills it from PlayerPrefsX, and before Start runs
-    /// it holds the defaults of a fresh AppEventTempBox.
+    /// Static, so every instance shares it. Awake fills it from PlayerPrefsX, before the top menu
+    /// reads the reward-ad count as it is shown, and before Awake runs it holds the defaults of a
+    /// fresh AppEventTempBox.
     /// </summary>
     public static AppEventTempBox m_TempBox = new AppEventTempBox();
 
-    private void Start()
+    public override void Awake()
     {
+        base.Awake();
         // Missing keys fall back to 0, or to an empty int array for play counts, so a fresh
         // install begins with zero counts.
         m_TempBox.UnlockedSongsCount = PlayerPrefsX.GetInt(KEY_UNLOCKED_SONGS_COUNT, 0);

@@ -297,8 +297,8 @@ namespace Game.Tests
             TestGame.CloseAllPopups();
             Assert.False(menu.objVIPMail.activeSelf);
 
-            // A payment brings the VIP mail button.
-            PlayerPrefs.SetInt(MonoSingleton<AppEventManager>.Inst.KEY_DID_PLAYER_EVER_PAY, 1);
+            // Thirty rewarded ads bring the VIP mail button.
+            PlayerPrefs.SetInt(MonoSingleton<AppEventManager>.Inst.KEY_PLAYER_TOTAL_REWARD_AD_COUNT, 30);
             TestGame.Relaunch();
             menu = TestGame.Find<UITopMenu>();
             Assert.False(MonoSingleton<PlayerDataManager>.Inst.IsOnSoundEffect);
