@@ -80,6 +80,7 @@ namespace UnityEngine
             ExceptionCount = 0;
             LogLines.Clear();
             Social.Reset();
+            System.IO.Directory.CreateDirectory(PersistentDataPath);
             PlayerPrefs.Load();
         }
 
