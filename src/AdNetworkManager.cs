@@ -80,7 +80,7 @@ public class AdNetworkManager : MonoSingleton<AdNetworkManager>
 
     public void ShowInterstitial()
     {
-        if (AdFree || !isInterstitialReady)
+        if (!isInterstitialReady)
         {
             return;
         }

@@ -143,7 +143,8 @@ namespace Game.Tests
         [Fact]
         public void CrossPromotionBannerIsDownloadedCachedShownAndLinked()
         {
-            TestGame.ToLobby(stubServer: server.Url);
+            // A save folder that does not exist yet, as on a fresh install.
+            TestGame.ToLobby(System.IO.Path.Combine(System.IO.Directory.CreateTempSubdirectory("game-test-").FullName, "new"), stubServer: server.Url);
             FFCrossPromotionImage banner = TestGame.Find<FFCrossPromotionImage>();
             TestGame.Until(() => banner.TargetImage.texture != null);
             Assert.True(banner.ActiveOrDeactiveGameObject.activeSelf);
