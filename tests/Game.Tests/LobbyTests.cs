@@ -1,4 +1,5 @@
 using System.Linq;
+using CodeStage.AntiCheat.ObscuredTypes;
 using UnityEngine;
 using UnityEngine.UI;
 using Xunit;
@@ -185,10 +186,14 @@ namespace Game.Tests
             TestGame.Seconds(0.6f);
             Assert.Null(TestGame.Find<UIPopupDailyBonus>());
 
-            // The same day there is nothing left to claim.
+            // The same day there is nothing left to claim; the next day the free claim is back.
             TestGame.Relaunch();
             Assert.DoesNotContain(PopupType.PopupDailyBonus, TestGame.OpenPopups());
             Assert.Equal(0, MonoSingleton<PlayerDataManager>.Inst.GetDailyBonusRemainCount());
+            ObscuredPrefs.SetString("LastDailyBonus", System.DateTime.Now.AddDays(-1).ToString());
+            TestGame.Relaunch();
+            TestGame.Frames(1);
+            Assert.True(TestGame.Find<UIPopupDailyBonus>().ObjButtonClaim.activeSelf);
         }
 
         [Fact]
@@ -253,6 +258,12 @@ namespace Game.Tests
             Assert.Equal(jewels + 35 + 20, MonoSingleton<PlayerDataManager>.Inst.JewelCount);
             Assert.False(alarm.activeSelf);
             Assert.True(quests.TodayQuestData.isAllCompleteRecvReward);
+
+            // Back on another day, a new set is drawn.
+            ObscuredPrefs.SetString("LastDailyQuestDate", System.DateTime.Now.AddDays(-1).ToString());
+            EngineHost.SendToAll("OnApplicationPause", false);
+            Assert.False(quests.TodayQuestData.isAllCompleteRecvReward);
+            Assert.All(quests.TodayQuestData.questDatas, q => Assert.Equal(0, q.progress));
         }
 
         [Fact]
@@ -280,6 +291,13 @@ namespace Game.Tests
             Assert.Equal("+5", TestGame.Find<UIPopupRewardJewel>().TextRecvedJewelCount.text);
             Assert.True(widget.ObjButtonRemainTime.activeSelf && !widget.ObjButtonFree.activeSelf);
             Assert.Matches("^0[45]:[0-5][0-9]$", widget.TextRemainTime.text);
+
+            // Five minutes later it is free again.
+            ObscuredPrefs.SetString("LastRecvFreeJewel", System.DateTime.Now.AddMinutes(-5).ToString());
+            TestGame.Relaunch();
+            Play.GiveUp(1).OnPressButtonGoToLobby();
+            TestGame.Frames(1);
+            Assert.True(TestGame.Find<UITopMenu>().objJewelTimeBonus.GetComponent<UIFreeJewelByTime>().ObjButtonFree.activeSelf);
         }
 
         [Fact]
