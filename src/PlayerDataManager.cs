@@ -95,6 +95,16 @@ public class PlayerDataManager : MonoSingleton<PlayerDataManager>
     [NonSerialized] public int dailyQuestAllClearRewardJewelCount;
     #endregion
 
+    /// <summary>
+    /// The saved sound option is read here, before the top menu shows it.
+    /// </summary>
+    public override void Awake()
+    {
+        base.Awake();
+        IsOnSoundEffect = PlayerPrefsX.GetBool(KEY_OPTION_SOUND_EFFECT, true);
+        SoundManager.Instance.offTheSFX = !IsOnSoundEffect;
+    }
+
     // Use this for initialization
     void Start ()
     {
@@ -111,8 +121,6 @@ public class PlayerDataManager : MonoSingleton<PlayerDataManager>
             PlayerPrefsX.SetInt(KEY_TILE_INDEX, TileIndex);
         }
         VIP = ObscuredPrefs.GetBool(KEY_VIP, false);
-        IsOnSoundEffect = PlayerPrefsX.GetBool(KEY_OPTION_SOUND_EFFECT, true);
-        SoundManager.Instance.offTheSFX = !IsOnSoundEffect;
 
         TotalPlayCount = PlayerPrefsX.GetInt(KEY_PLAY_COUNT, 0);
         IsFirstPlayer = PlayerPrefsX.GetInt(KEY_FIRST_PLAY, 1) == 1 ? true : false;

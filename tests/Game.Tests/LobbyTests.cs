@@ -321,6 +321,8 @@ namespace Game.Tests
             menu = TestGame.Find<UITopMenu>();
             Assert.False(MonoSingleton<PlayerDataManager>.Inst.IsOnSoundEffect);
             Assert.True(SoundManager.Instance.offTheSFX);
+            Assert.False(menu.toggleSound.isOn);
+            Assert.Equal(0, TestGame.Logged("SFX:"));
             Assert.True(menu.objVIPMail.activeSelf);
             menu.OnPressVIPMail();
             Assert.Equal(1, TestGame.Logged("Application.OpenURL: mailto:support@studio.example?subject="));
