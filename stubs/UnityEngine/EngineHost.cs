@@ -50,8 +50,6 @@ namespace UnityEngine
         static string pendingScene;
         static Scene activeScene = new Scene("Untitled");
 
-        public static Scene ActiveScene { get { return activeScene; } }
-
         // ---- set-up -------------------------------------------------------------------------
 
         public static void Reset()

@@ -28,8 +28,6 @@ namespace UnityEngine.Events
             persistent.Add(new PersistentCall { target = target, method = methodName, arguments = fixedArguments.Length > 0 ? fixedArguments : null });
         }
 
-        public int GetPersistentEventCount() { return persistent.Count; }
-
         internal UnityEventBase CloneWith(Func<Object, Object> remap)
         {
             var copy = (UnityEventBase)Activator.CreateInstance(GetType(), true);
@@ -55,8 +53,6 @@ namespace UnityEngine.Events
     {
         readonly List<UnityAction> calls = new List<UnityAction>();
         public void AddListener(UnityAction call) { calls.Add(call); }
-        public void RemoveListener(UnityAction call) { calls.Remove(call); }
-        public void RemoveAllListeners() { calls.Clear(); }
 
         public void Invoke()
         {
@@ -70,8 +66,6 @@ namespace UnityEngine.Events
     {
         readonly List<UnityAction<T0>> calls = new List<UnityAction<T0>>();
         public void AddListener(UnityAction<T0> call) { calls.Add(call); }
-        public void RemoveListener(UnityAction<T0> call) { calls.Remove(call); }
-        public void RemoveAllListeners() { calls.Clear(); }
 
         public void Invoke(T0 arg0)
         {
@@ -87,16 +81,11 @@ namespace UnityEngine.SceneManagement
     {
         public Scene(string name) { this.name = name; }
         public string name { get; private set; }
-        public bool isLoaded { get { return true; } }
     }
-
-    public enum LoadSceneMode { Single, Additive }
 
     public static class SceneManager
     {
         public static void LoadScene(string sceneName) { EngineHost.LoadScene(sceneName); }
-        public static void LoadScene(string sceneName, LoadSceneMode mode) { EngineHost.LoadScene(sceneName); }
-        public static Scene GetActiveScene() { return EngineHost.ActiveScene; }
     }
 }
 

@@ -33,7 +33,6 @@ namespace UnityEngine
         public Transform transform { get { return transformValue; } }
         public GameObject gameObject { get { return this; } }
         public string tag { get; set; } = "Untagged";
-        public int layer { get; set; }
         public Scene scene { get { return transformValue.root.gameObject.rootScene; } }
 
         public bool activeSelf { get { return activeSelfValue; } }
@@ -163,22 +162,5 @@ namespace UnityEngine
             EngineHost.StopCoroutines(this, routine);
         }
 
-        public void StopAllCoroutines()
-        {
-            EngineHost.StopCoroutines(this, null);
-        }
-
-        public void Invoke(string methodName, float time)
-        {
-            StartCoroutine(InvokeLater(methodName, time));
-        }
-
-        IEnumerator InvokeLater(string methodName, float time)
-        {
-            yield return new WaitForSeconds(time);
-            EngineHost.CallMessage(this, methodName);
-        }
-
-        public static void print(object message) { Debug.Log(message); }
     }
 }

@@ -30,8 +30,6 @@ namespace UnityEngine
 
     public struct Touch
     {
-        public int fingerId;
-        public Vector2 position;
         public TouchPhase phase;
     }
 
@@ -42,10 +40,7 @@ namespace UnityEngine
         public const float FrameTime = 1f / 60f;
         public static float timeScale = 1f;
         public static float deltaTime { get { return FrameTime * timeScale; } }
-        public static float unscaledDeltaTime { get { return FrameTime; } }
         public static float time { get { return (float)now; } }
-        public static float unscaledTime { get { return frames * FrameTime; } }
-        public static float realtimeSinceStartup { get { return frames * FrameTime; } }
         public static int frameCount { get { return frames; } }
     }
 
@@ -54,10 +49,6 @@ namespace UnityEngine
         public static void Log(object message) { EngineHost.WriteLog("Log", message); }
         public static void LogWarning(object message) { EngineHost.WriteLog("Warning", message); }
         public static void LogError(object message) { EngineHost.WriteLog("Error", message); }
-        public static void LogException(Exception e) { EngineHost.WriteLog("Exception", e); }
-        public static void LogFormat(string format, params object[] args) { Log(string.Format(format, args)); }
-        public static void LogWarningFormat(string format, params object[] args) { LogWarning(string.Format(format, args)); }
-        public static void LogErrorFormat(string format, params object[] args) { LogError(string.Format(format, args)); }
     }
 
     public static class Application
@@ -66,7 +57,6 @@ namespace UnityEngine
 
         public static RuntimePlatform platform { get { return EngineHost.Platform; } }
         public static bool isMobilePlatform { get { return platform == RuntimePlatform.Android || platform == RuntimePlatform.IPhonePlayer; } }
-        public static bool isEditor { get { return false; } }
         public static SystemLanguage systemLanguage { get { return EngineHost.Language; } }
         public static NetworkReachability internetReachability
         {
@@ -111,16 +101,12 @@ namespace UnityEngine
         internal static bool touched;
 
         public static bool GetKeyUp(KeyCode key) { return key != KeyCode.None && keyUp == key; }
-        public static bool GetKeyDown(KeyCode key) { return GetKeyUp(key); }
-        public static bool GetKey(KeyCode key) { return GetKeyUp(key); }
         public static int touchCount { get { return touched ? 1 : 0; } }
         public static Touch GetTouch(int index)
         {
             if (!touched || index != 0) throw new ArgumentException("Index out of bounds.");
             return new Touch { phase = TouchPhase.Began };
         }
-        public static bool GetMouseButtonDown(int button) { return touched && button == 0; }
-        public static Vector3 mousePosition { get { return Vector3.zero; } }
     }
 
     public static class Screen
@@ -162,23 +148,14 @@ namespace UnityEngine
             return v == null ? defaultValue : int.Parse(v, CultureInfo.InvariantCulture);
         }
 
-        public static float GetFloat(string key, float defaultValue = 0f)
-        {
-            string v = Get(key, 'f');
-            return v == null ? defaultValue : float.Parse(v, CultureInfo.InvariantCulture);
-        }
-
         public static string GetString(string key, string defaultValue = "")
         {
             return Get(key, 's') ?? defaultValue;
         }
 
         public static void SetInt(string key, int value) { values[key] = "i:" + value.ToString(CultureInfo.InvariantCulture); }
-        public static void SetFloat(string key, float value) { values[key] = "f:" + value.ToString("R", CultureInfo.InvariantCulture); }
         public static void SetString(string key, string value) { values[key] = "s:" + (value ?? string.Empty); }
         public static bool HasKey(string key) { return values.ContainsKey(key); }
-        public static void DeleteKey(string key) { values.Remove(key); }
-        public static void DeleteAll() { values.Clear(); }
     }
 
     public static class Resources
@@ -252,7 +229,6 @@ namespace UnityEngine
 
     public class Texture2D : Texture
     {
-        byte[] data;
         public Texture2D(int width, int height) { this.width = width; this.height = height; }
 
         // Reads the size from a PNG header; anything else is refused, as the engine does.
@@ -262,11 +238,8 @@ namespace UnityEngine
             if (bytes == null || bytes.Length < 24 || !bytes.Take(8).SequenceEqual(signature)) return false;
             width = (bytes[16] << 24) | (bytes[17] << 16) | (bytes[18] << 8) | bytes[19];
             height = (bytes[20] << 24) | (bytes[21] << 16) | (bytes[22] << 8) | bytes[23];
-            data = bytes;
             return true;
         }
-
-        public byte[] EncodeToPNG() { return data; }
     }
 
     public class AudioSource : Behaviour
@@ -284,7 +257,5 @@ namespace UnityEngine
     {
         public string currentState { get; private set; } = string.Empty;
         public void Play(string stateName) { currentState = stateName; }
-        public void SetTrigger(string triggerName) { currentState = triggerName; }
-        public void SetBool(string paramName, bool value) { }
     }
 }

@@ -39,6 +39,13 @@ namespace UnityEngine
         public int childCount { get { return children.Count; } }
         public Transform GetChild(int index) { return children[index]; }
 
+        public bool IsChildOf(Transform other)
+        {
+            for (Transform t = this; t != null; t = t.parentValue)
+                if (t == other) return true;
+            return false;
+        }
+
         public Vector3 lossyScale
         {
             get { return parentValue == null ? localScale : Vector3.Scale(parentValue.lossyScale, localScale); }
@@ -53,8 +60,6 @@ namespace UnityEngine
         public Vector3 TransformPoint(Vector3 p) { return position + Vector3.Scale(lossyScale, p); }
 
         public Vector3 InverseTransformPoint(Vector3 p) { return Divide(p - position, lossyScale); }
-
-        public Vector3 TransformVector(Vector3 v) { return Vector3.Scale(lossyScale, v); }
 
         public Vector3 InverseTransformVector(Vector3 v) { return Divide(v, lossyScale); }
 
@@ -93,22 +98,6 @@ namespace UnityEngine
             parentValue.children.Insert(Mathf.Clamp(index, 0, parentValue.children.Count), this);
         }
 
-        public int GetSiblingIndex() { return parentValue == null ? 0 : parentValue.children.IndexOf(this); }
-
-        public Transform Find(string childName)
-        {
-            foreach (Transform child in children)
-                if (child.name == childName) return child;
-            return null;
-        }
-
-        public bool IsChildOf(Transform other)
-        {
-            for (Transform t = this; t != null; t = t.parentValue)
-                if (t == other) return true;
-            return false;
-        }
-
         // Enumerates a copy, so children may be moved while iterating.
         public IEnumerator GetEnumerator() { return children.ToArray().GetEnumerator(); }
     }
@@ -116,7 +105,6 @@ namespace UnityEngine
     public class RectTransform : Transform
     {
         public Vector2 sizeDelta { get; set; } = new Vector2(100f, 100f);
-        public Vector2 anchoredPosition { get { return localPosition; } set { localPosition = value; } }
 
         public Rect rect { get { return new Rect(-sizeDelta.x / 2f, -sizeDelta.y / 2f, sizeDelta.x, sizeDelta.y); } }
     }

@@ -30,14 +30,11 @@ namespace UnityEngine.EventSystems
     {
         public PointerEventData(EventSystem eventSystem) : base(eventSystem) { }
         public Vector2 position { get; set; }
-        public Vector2 pressPosition { get; set; }
-        public int clickCount { get; set; } = 1;
     }
 
     public interface IEventSystemHandler { }
     public interface IPointerDownHandler : IEventSystemHandler { void OnPointerDown(PointerEventData eventData); }
     public interface IPointerUpHandler : IEventSystemHandler { void OnPointerUp(PointerEventData eventData); }
-    public interface IPointerClickHandler : IEventSystemHandler { void OnPointerClick(PointerEventData eventData); }
 }
 
 namespace UnityEngine.UI
@@ -57,10 +54,8 @@ namespace UnityEngine.UI
     {
         [SerializeField] string m_Text = string.Empty;
         [SerializeField] Font m_Font;
-        [SerializeField] int m_FontSize = 14;
         public string text { get { return m_Text; } set { m_Text = value ?? string.Empty; } }
         public Font font { get { return m_Font; } set { m_Font = value; } }
-        public int fontSize { get { return m_FontSize; } set { m_FontSize = value; } }
     }
 
     public class Image : MaskableGraphic
@@ -85,7 +80,6 @@ namespace UnityEngine.UI
     {
         [SerializeField] bool m_Interactable = true;
         public bool interactable { get { return m_Interactable; } set { m_Interactable = value; } }
-        public bool IsInteractable() { return m_Interactable; }
     }
 
     public class Button : Selectable
@@ -167,8 +161,7 @@ namespace UnityEngine.UI
 
     public class LayoutElement : UIBehaviour { }
 
-    public class CanvasScaler : UIBehaviour
-    {
-        public Vector2 referenceResolution = new Vector2(720f, 1280f);
-    }
+    public class CanvasScaler : UIBehaviour { }
+
+
 }

@@ -165,7 +165,7 @@ namespace Game.Tests
             TestGame.Seconds(0.5f);
             Assert.True(Player.VIP);
             Assert.Equal(1025, Player.JewelCount);
-            Assert.False(MonoSingleton<SongData>.Inst.dicMusic.Values.Any(m => m.IsLocked));
+            Assert.DoesNotContain(MonoSingleton<SongData>.Inst.dicMusic.Values, m => m.IsLocked);
             Assert.False(lobby.objBuyVIPPackageButton.activeSelf);
             Assert.False(lobby.GetComponentsInChildren<ItemListMusic>().Single(i => i.Index == 6).LockBadge.activeSelf);
 
