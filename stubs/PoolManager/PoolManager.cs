@@ -93,11 +93,6 @@ namespace PathologicalGames
             instance.SetParent(transform, false);
         }
 
-        public bool IsSpawned(Transform instance)
-        {
-            return instance != null && instances.Exists(i => ReferenceEquals(i.transform, instance) && i.spawned);
-        }
-
         // As BroadcastMessage: every script on the active objects of the instance, itself and below.
         // A script moved out of the instance by an earlier receiver is skipped.
         static void Broadcast(Transform root, string message)

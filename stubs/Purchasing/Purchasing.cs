@@ -101,8 +101,6 @@ namespace UnityEngine.Purchasing
 
         public Product[] all { get { return products; } }
 
-        public Product WithID(string id) { return products.FirstOrDefault(p => p.definition.id == id); }
-
         public Product WithStoreSpecificID(string id) { return products.FirstOrDefault(p => p.definition.storeSpecificId == id); }
     }
 

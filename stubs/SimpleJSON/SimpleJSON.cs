@@ -122,17 +122,6 @@ namespace SimpleJSON
 
         public int AsInt { get { return (int)AsDouble; } }
 
-        public bool AsBool
-        {
-            get
-            {
-                bool v;
-                if (text != null && bool.TryParse(text, out v)) return v;
-                if (tag == JSONNodeType.Number) return AsDouble != 0.0;
-                return tag == JSONNodeType.String && text.Length > 0;
-            }
-        }
-
         // Arrays give their items, objects their values, anything else nothing.
         public IEnumerator GetEnumerator()
         {
