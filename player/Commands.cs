@@ -116,7 +116,7 @@ namespace Player
             foreach (Transform child in t) ShowTree(child, depth + 1, filter);
         }
 
-        public static string Describe(GameObject go)
+        static string Describe(GameObject go)
         {
             var sb = new StringBuilder();
             sb.Append('[').Append(go.GetInstanceID()).Append("] ").Append(go.name);

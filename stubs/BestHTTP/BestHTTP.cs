@@ -117,10 +117,7 @@ namespace BestHTTP
             if (current == null)
             {
                 pending.Clear();
-                var go = new GameObject("[BestHTTP]");
-                go.hideFlags = HideFlags.HideAndDontSave;
-                DontDestroyOnLoad(go);
-                current = go.AddComponent<RequestDriver>();
+                current = EngineHost.Hidden<RequestDriver>("[BestHTTP]");
             }
             pending.Add(request);
         }

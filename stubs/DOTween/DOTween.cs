@@ -407,10 +407,7 @@ namespace DG.Tweening
             if (current == null)
             {
                 tweens.Clear();
-                var go = new GameObject("[DOTween]");
-                go.hideFlags = HideFlags.HideAndDontSave;
-                DontDestroyOnLoad(go);
-                current = go.AddComponent<TweenDriver>();
+                current = EngineHost.Hidden<TweenDriver>("[DOTween]");
             }
             tweens.Add(tween);
         }

@@ -29,10 +29,7 @@ namespace Facebook.Unity
         {
             if (state.driver == null)
             {
-                var go = new GameObject("FacebookSDK");
-                go.hideFlags = HideFlags.HideAndDontSave;
-                UnityEngine.Object.DontDestroyOnLoad(go);
-                state.driver = go.AddComponent<FBDriver>();
+                state.driver = EngineHost.Hidden<FBDriver>("FacebookSDK");
             }
             state.driver.Later(() =>
             {

@@ -17,10 +17,7 @@ namespace UnityEngine.Purchasing
             {
                 if (driver == null)
                 {
-                    var go = new GameObject("StandInStore");
-                    go.hideFlags = HideFlags.HideAndDontSave;
-                    Object.DontDestroyOnLoad(go);
-                    driver = go.AddComponent<StandInStoreDriver>();
+                    driver = EngineHost.Hidden<StandInStoreDriver>("StandInStore");
                 }
                 return driver;
             }

@@ -21,10 +21,7 @@ namespace SimplePopup
             {
                 if (instance == null)
                 {
-                    var go = new GameObject("SimplePopupManager");
-                    go.hideFlags = HideFlags.HideAndDontSave;
-                    DontDestroyOnLoad(go);
-                    instance = go.AddComponent<SimplePopupManager>();
+                    instance = EngineHost.Hidden<SimplePopupManager>("SimplePopupManager");
                 }
                 return instance;
             }

@@ -25,10 +25,7 @@ public class SoundManager : MonoBehaviour
             if (instance == null) instance = FindObjectOfType<SoundManager>();
             if (instance == null)
             {
-                var go = new GameObject("SoundManager");
-                go.hideFlags = HideFlags.HideAndDontSave;
-                DontDestroyOnLoad(go);
-                instance = go.AddComponent<SoundManager>();
+                instance = EngineHost.Hidden<SoundManager>("SoundManager");
             }
             return instance;
         }

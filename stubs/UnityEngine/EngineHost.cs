@@ -82,6 +82,15 @@ namespace UnityEngine
             PlayerPrefs.Load();
         }
 
+        /// <summary>A hidden object kept for the whole run, from which a stand-in library does its work.</summary>
+        public static T Hidden<T>(string name) where T : Component
+        {
+            var go = new GameObject(name);
+            go.hideFlags = HideFlags.HideAndDontSave;
+            Object.DontDestroyOnLoad(go);
+            return go.AddComponent<T>();
+        }
+
         public static void RegisterScene(string name, Action definition) { sceneDefinitions[name] = definition; }
 
         public static void RegisterPrefab(string path, Func<GameObject> definition) { prefabDefinitions[path] = definition; }
