@@ -404,6 +404,8 @@ public class GameManager : MonoSingleton<GameManager>
         foreach(TileRow bonusTile in listBonusTiled)
         {
             bonusTile.ResetBonusTile();
+            if (bonusTile.gameObject.activeSelf)
+                PoolManager.TilePool.Despawn(bonusTile.transform);
         }
         listBonusTiled.Clear();
 

@@ -69,6 +69,11 @@ namespace Game.Tests
             Play.Until(() => Game.tier == 3);
             Assert.Null(TestGame.Popup<UIPopupGameResult>());
             Assert.True(Game.ObjTierCrown[0].activeSelf && !Game.ObjTierStar[0].activeSelf);
+
+            // No bonus row is left over to clear the rows of the second pass before they are tapped.
+            Play.Until(() => Game.tier == 5);
+            Assert.True(Game.isPlaying);
+            TestGame.WaitFor(() => !Game.isPlaying, 6f);
             Assert.Equal(0, EngineHost.ExceptionCount);
         }
 
