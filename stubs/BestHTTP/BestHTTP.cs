@@ -1,7 +1,7 @@
 // Stand-in for Best HTTP (the BestHTTP networking library). Not the real library: a small plain
 // replacement with the members the game calls. Requests go out for real through one HttpClient
-// (to the STUB_SERVER when that is set); the callback runs on the main thread, from a hidden
-// MonoBehaviour's Update, on a frame after the one the request was sent on.
+// (to the STUB_SERVER when that is set; offline they fail at once); the callback runs on the main
+// thread, from a hidden MonoBehaviour's Update, on a frame after the one the request was sent on.
 using System;
 using System.Collections.Generic;
 using System.Net.Http;
@@ -74,6 +74,7 @@ namespace BestHTTP
 
         async Task<HTTPResponse> Run()
         {
+            if (EngineHost.Offline) throw new HttpRequestException("No internet connection");
             string url = EngineHost.Redirect(Uri.AbsoluteUri);
             var message = new HttpRequestMessage(MethodType == HTTPMethods.Post ? HttpMethod.Post : HttpMethod.Get, url);
             if (fields.Count > 0) message.Content = new FormUrlEncodedContent(fields);

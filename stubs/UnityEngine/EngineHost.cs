@@ -29,6 +29,8 @@ namespace UnityEngine
         public static SystemLanguage Language = SystemLanguage.English;
         public static bool Offline;
         public static string StubServer;
+        // The seed of UnityEngine.Random at boot; null draws a new one at each launch, as on a device.
+        public static int? RandomSeed;
 
         public static bool QuitRequested;
         public static int ExceptionCount;
@@ -71,7 +73,7 @@ namespace UnityEngine
             Time.frames = 0;
             Time.timeScale = 1f;
             inFrame = false;
-            Random.rng = new System.Random(0);
+            Random.rng = RandomSeed.HasValue ? new System.Random(RandomSeed.Value) : new System.Random();
             Input.keyUp = KeyCode.None;
             Input.touched = false;
             QuitRequested = false;

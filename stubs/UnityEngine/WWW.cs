@@ -1,5 +1,6 @@
 // Stand-in for the Unity engine's yield instructions and its WWW web request: real HTTP through
-// HttpClient. With STUB_SERVER set, the scheme and host of every request are replaced by it.
+// HttpClient. With STUB_SERVER set, the scheme and host of every request are replaced by it;
+// offline (GAME_OFFLINE) every request fails at once.
 using System;
 using System.Collections.Generic;
 using System.Net.Http;
@@ -43,6 +44,11 @@ namespace UnityEngine
 
         async Task<byte[]> Send(string target, WWWForm form)
         {
+            if (EngineHost.Offline)
+            {
+                failure = "Cannot resolve destination host";
+                return new byte[0];
+            }
             try
             {
                 HttpResponseMessage response = form == null

@@ -1,3 +1,4 @@
+using System.Collections.Generic;
 using System.Linq;
 using CodeStage.AntiCheat.ObscuredTypes;
 using UnityEngine;
@@ -264,6 +265,19 @@ namespace Game.Tests
             EngineHost.SendToAll("OnApplicationPause", false);
             Assert.False(quests.TodayQuestData.isAllCompleteRecvReward);
             Assert.All(quests.TodayQuestData.questDatas, q => Assert.Equal(0, q.progress));
+        }
+
+        [Fact]
+        public void EachLaunchDrawsItsOwnDailyQuestsAndEveryQuestCanCome()
+        {
+            var seen = new HashSet<int>();
+            for (int launch = 0; seen.Count < Resources.Load<QuestSheet>("QuestSheet").dataArray.Length; launch++)
+            {
+                Assert.True(launch < 40, "quests drawn: " + string.Join(", ", seen));
+                TestGame.Boot(seed: null);
+                TestGame.Frames(1);
+                seen.UnionWith(MonoSingleton<QuestManager>.Inst.TodayQuestData.questDatas.Select(q => q.index));
+            }
         }
 
         [Fact]

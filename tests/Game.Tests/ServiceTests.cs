@@ -33,10 +33,11 @@ namespace Game.Tests
 
         public string Url { get; private set; }
 
+        // What the server got at the path; null: all but these listings.
         public JsonObject[] Received(string path)
         {
             JsonArray all = JsonNode.Parse(client.GetStringAsync(Url + "/received").Result).AsArray();
-            return all.Select(n => n.AsObject()).Where(o => (string)o["path"] == path).ToArray();
+            return all.Select(n => n.AsObject()).Where(o => path == null ? (string)o["path"] != "/received" : (string)o["path"] == path).ToArray();
         }
 
         public void Clear() { client.DeleteAsync(Url + "/received").Wait(); }
@@ -130,14 +131,20 @@ namespace Game.Tests
         }
 
         [Fact]
-        public void WithTheServerDownTheRequestsFailQuietly()
+        public void WithTheServerDownOrOfflineTheRequestsFailQuietly()
         {
             string url = server.Url.Replace(":" + new Uri(server.Url).Port, ":1");
-            TestGame.ToLobby(stubServer: url);
-            TestGame.Until(() => MonoSingleton<FFCrossPromotion>.Inst.IsCompleted && TestGame.Logged("Warning: ") > 0);
-            Assert.Equal("", PlayerPrefs.GetString("CountryCode"));
-            Assert.False(TestGame.Find<FFCrossPromotionImage>().ActiveOrDeactiveGameObject.activeSelf);
-            Assert.Equal(0, EngineHost.ExceptionCount);
+            foreach (bool offline in new[] { false, true })
+            {
+                // Offline, nothing reaches the server even where one is up.
+                TestGame.ToLobby(offline: offline, stubServer: offline ? server.Url : url);
+                TestGame.Until(() => MonoSingleton<FFCrossPromotion>.Inst.IsCompleted && TestGame.Logged("Warning: ") > 0);
+                Assert.Equal("", PlayerPrefs.GetString("CountryCode"));
+                Assert.False(TestGame.Find<FFCrossPromotionImage>().ActiveOrDeactiveGameObject.activeSelf);
+                Assert.Empty(server.Received(null));
+                Assert.NotNull(TestGame.Find<SceneLobby>());
+                Assert.Equal(0, EngineHost.ExceptionCount);
+            }
         }
 
         [Fact]

@@ -69,16 +69,18 @@ namespace Game.Tests
         static Action relaunch;
 
         public static void Boot(string scene = "FirstLoad", string dataPath = null, SystemLanguage language = SystemLanguage.English,
-            bool offline = false, string stubServer = null, RuntimePlatform platform = RuntimePlatform.Android)
+            bool offline = false, string stubServer = null, RuntimePlatform platform = RuntimePlatform.Android, int? seed = 0)
         {
             DataPath = dataPath ?? Directory.CreateTempSubdirectory("game-test-").FullName;
             string path = DataPath;
-            relaunch = () => Boot(scene, path, language, offline, stubServer, platform);
+            relaunch = () => Boot(scene, path, language, offline, stubServer, platform, seed);
             EngineHost.PersistentDataPath = DataPath;
             EngineHost.Language = language;
             EngineHost.Platform = platform;
             EngineHost.Offline = offline;
             EngineHost.StubServer = stubServer;
+            // Fixed draws for the tests; null draws anew, as the player does at each launch.
+            EngineHost.RandomSeed = seed;
             EngineHost.LogSink = null;
             ResetStatics();
             Player.Program.Boot(scene);
