@@ -17,12 +17,12 @@ namespace Player
             Add(PopupType.PopupBuyVIPPackage, () => TimedOffer<UIPopupBuyVIP>("PopupBuyVIPPackage"));
             Add(PopupType.PopupBuyPeriodEventPackChristmas, ChristmasPack);
             Add(PopupType.PopupContinueGame, ContinueGame);
-            Add(PopupType.PopupCredit, () => Message<UIPopupCredits>("PopupCredit", "Made with love by the studio"));
+            Add(PopupType.PopupCredit, () => Message<UIPopupCredits>("PopupCredit", "Made with love by the studio", "POPUP_CREDITS_MESSAGE"));
             Add(PopupType.PopupDailyBonus, DailyBonus);
             Add(PopupType.PopupDailyQuest, DailyQuest);
             Add(PopupType.PopupGameResult, GameResult);
             Add(PopupType.PopupJewelShopDiscount, JewelShop);
-            Add(PopupType.PopupNetworkOffline, () => Message<UIPopupNetworkOffline>("PopupNetworkOffline", "No network connection"));
+            Add(PopupType.PopupNetworkOffline, () => Message<UIPopupNetworkOffline>("PopupNetworkOffline", "No network connection", "POPUP_NETWORK_OFFLINE_MESSAGE"));
             Add(PopupType.PopupNewSong, NewSong);
             Add(PopupType.PopupRewardJewel, RewardJewel);
             Add(PopupType.PopupShareWithFriends, ShareWithFriends);
@@ -36,7 +36,7 @@ namespace Player
             Add(PopupType.PopupGDPR, Gdpr);
             Add(PopupType.PopupCrossPromotion2, CrossPromotion);
             Add(PopupType.PopupRewardAd, RewardAd);
-            Add(PopupType.PopupInterstitialAd, () => Message<UIPopupInterstitialAd>("PopupInterstitialAd", "Advertisement"));
+            Add(PopupType.PopupInterstitialAd, () => Message<UIPopupInterstitialAd>("PopupInterstitialAd", "Advertisement", "POPUP_INTERSTITIAL_AD_MESSAGE"));
         }
 
         static void Add(PopupType type, Func<GameObject> definition)
@@ -57,11 +57,11 @@ namespace Player
             return Btn("Close", panel, popup, "OnEventClose");
         }
 
-        static GameObject Message<T>(string name, string message) where T : Popup
+        static GameObject Message<T>(string name, string message, string key) where T : Popup
         {
             Transform panel;
             T popup = Create<T>(name, out panel);
-            Label("Message", panel, message);
+            Label("Message", panel, message, key);
             Close(popup, panel);
             return popup.gameObject;
         }
@@ -109,8 +109,8 @@ namespace Player
             popup.gridLayout = tiers.AddComponent<GridLayoutGroup>();
             popup.ObjTierStar = Objs(tiers.transform, "Star", 3);
             popup.ObjTierCrown = Objs(tiers.transform, "Crown", 3);
-            popup.objReviveNowDesc = Label("ReviveNow", panel, "Revive now for a new best!").gameObject;
-            popup.objNewBest = Inactive(Label("NewBest", panel, "Beat your best").gameObject);
+            popup.objReviveNowDesc = Label("ReviveNow", panel, "Revive now for a new best!", "POPUP_GAME_CONTINUE_REVIVE_NOW").gameObject;
+            popup.objNewBest = Inactive(Label("NewBest", panel, "Beat your best", "POPUP_GAME_CONTINUE_NEW_BEST").gameObject);
             popup.objReviveForAdButton = Btn("ReviveForAD", panel, popup, "OnPressButtonReviveForAD");
             popup.objReviveForJewel = Btn("ReviveForJewel", panel, popup, "OnPressButtonReviveForJewel");
             popup.textPriceOfRevive = Label("Price", popup.objReviveForJewel.transform);
@@ -153,7 +153,7 @@ namespace Player
             popup.ObjsActiveByAllComplete = new[] { allComplete };
             popup.ButtonAllCompleteReward = Btn("ClaimAll", allComplete.transform, popup, "OnPressRecvRewardAllComplete").GetComponent<Button>();
             Btn("ClaimAllByAD", allComplete.transform, popup, "OnPressRecvRewardAllCompleteByAD");
-            popup.ObjInfoAllCompleted = Inactive(Label("AllCompleted", panel, "All completed").gameObject);
+            popup.ObjInfoAllCompleted = Inactive(Label("AllCompleted", panel, "All completed", "POPUP_DAILY_QUEST_ALL_COMPLETED").gameObject);
             Close(popup, panel);
             return popup.gameObject;
         }
@@ -253,7 +253,7 @@ namespace Player
         {
             Transform panel;
             Popup popup = Create<Popup>("PopupShareWithFriends", out panel);
-            Label("Message", panel, "Invite your friends");
+            Label("Message", panel, "Invite your friends", "POPUP_SHARE_MESSAGE");
             GameObject share = Btn("Share", panel, popup, "OnEventOK");
             Wire(share.GetComponent<Button>(), popup, "OnEventClose");
             Close(popup, panel);
@@ -267,7 +267,7 @@ namespace Player
             popup.TextCurrentTileName = Label("CurrentTileName", panel);
             Transform grid = Obj("Grid", panel).transform;
             popup.BaseItemListTile = TileItem(grid);
-            popup.ObjComingSoon = Label("ComingSoon", grid, "More pets are coming soon").gameObject;
+            popup.ObjComingSoon = Label("ComingSoon", grid, "More pets are coming soon", "POPUP_TILE_COMING_SOON").gameObject;
             Close(popup, panel);
             return popup.gameObject;
         }
@@ -296,8 +296,8 @@ namespace Player
         {
             Transform panel;
             UIPopupTutorial popup = Create<UIPopupTutorial>("PopupTutorial", out panel);
-            Label("Step1", panel, "Tap the tiles from the bottom up");
-            popup.bg2 = Label("Step2", panel, "Hold the long tiles").gameObject;
+            Label("Step1", panel, "Tap the tiles from the bottom up", "POPUP_TUTORIAL_STEP_1");
+            popup.bg2 = Label("Step2", panel, "Hold the long tiles", "POPUP_TUTORIAL_STEP_2").gameObject;
             Close(popup, panel);
             return popup.gameObject;
         }
@@ -333,7 +333,7 @@ namespace Player
         {
             Transform panel;
             UIPopupGDPR popup = Create<UIPopupGDPR>("PopupGDPR", out panel);
-            Label("Message", panel, "We use your data to improve the game and show ads.");
+            Label("Message", panel, "We use your data to improve the game and show ads.", "POPUP_GDPR_MESSAGE");
             Btn("ShowDetails", panel, popup, "OnPressButtonShowDetails");
             Btn("OK", panel, popup, "OnEventClose");
             return popup.gameObject;

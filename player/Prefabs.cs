@@ -17,11 +17,11 @@ namespace Player
             EngineHost.RegisterPrefab("LongTileSoundSpot", () => Img("LongTileSoundSpot", null).gameObject);
             EngineHost.RegisterPrefab("GamePool", GamePool);
             EngineHost.RegisterPrefab("UI/ItemListMusic", ItemListMusic);
-            EngineHost.RegisterPrefab("UI/ItemListMusicNew", () => Label("ItemListMusicNew", null, "New songs are coming soon").gameObject);
-            EngineHost.RegisterPrefab("UI/ItemListMusicLike", () => Label("ItemListMusicLike", null, "Like songs to keep them here").gameObject);
+            EngineHost.RegisterPrefab("UI/ItemListMusicNew", () => Label("ItemListMusicNew", null, "New songs are coming soon", "LIST_MUSIC_NEW").gameObject);
+            EngineHost.RegisterPrefab("UI/ItemListMusicLike", () => Label("ItemListMusicLike", null, "Like songs to keep them here", "LIST_MUSIC_LIKE").gameObject);
             foreach (string icon in new[] { "StarOn", "StarOff", "CrownOn", "CrownOff" })
                 EngineHost.RegisterPrefab("UI/" + icon, () => TierIcon(icon));
-            EngineHost.RegisterPrefab("UI/TouchThis", () => Label("TouchThis", null, "Touch this!").gameObject);
+            EngineHost.RegisterPrefab("UI/TouchThis", () => Label("TouchThis", null, "Touch this!", "TOUCH_THIS").gameObject);
             EngineHost.RegisterPrefab("Effect/GetJewel", () => Img("GetJewel", null).gameObject);
             EngineHost.RegisterPrefab("Banner/QuestProgress", QuestProgressBanner);
             Popups.Register();

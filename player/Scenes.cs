@@ -131,7 +131,7 @@ namespace Player
             scene.uiLobby = lobby;
 
             Image background = Img("Background", t, "LobbyBackground");
-            background.gameObject.AddComponent<UIReplaceSpriteByPeriodEvent>().replaceSprites = new[] { Sprite("LobbyBackgroundChristmas") };
+            background.gameObject.AddComponent<UIReplaceSpriteByPeriodEvent>().replaceSprites = new[] { null, Sprite("LobbyBackgroundChristmas") };
 
             Image logo = Img("Logo", t, "Logo");
             LocalizingImageSelector selector = logo.gameObject.AddComponent<LocalizingImageSelector>();
@@ -160,7 +160,7 @@ namespace Player
             lobby.objBuyAdFreeButton = Btn("BuyAdFree", t, lobby, "OnPressButtonBuyAdFree");
             lobby.objBuyPeriodEventPackChristmas = Btn("BuyChristmasPack", t, lobby, "OnPressButtonPeriodEventChristmas");
             lobby.objBuyJewelPackage = Btn("BuyJewelPack", t, lobby, "OnPressButtonBuyJewelPackage");
-            Label("Notice", t, "Tap the play button of a song").gameObject.AddComponent<LocalizingFont>();
+            Label("Notice", t, "Tap the play button of a song", "LOBBY_NOTICE").gameObject.AddComponent<LocalizingFont>();
 
             GameObject banner = Obj("XPMBanner", t, 0f, -560f, CanvasWidth, 120f);
             FFCrossPromotionImage xpm = banner.AddComponent<FFCrossPromotionImage>();

@@ -47,6 +47,7 @@ namespace Game.Tests
             Assert.Equal(expected, TestGame.OpenPopups());
             Assert.Equal(1, TestGame.Logged("STEP=02. First Game Screen is Displayed"));
             Assert.Equal(1, EngineHost.LogLines.Count(l => l == (Christmas ? "Log: SFX: mcpt_lobby_signal_xmas" : "Log: SFX: mcpt_lobby_signal")));
+            Assert.Equal(Christmas ? "LobbyBackgroundChristmas" : "LobbyBackground", TestGame.Find<UIReplaceSpriteByPeriodEvent>().GetComponent<Image>().sprite.name);
             Assert.True(MonoSingleton<AdNetworkManager>.Inst.IsBannerShown);
             TestGame.Find<UIPopupGDPR>().OnEventClose();
 
@@ -121,6 +122,18 @@ namespace Game.Tests
             TestGame.ToLobby(language: SystemLanguage.Japanese);
             Assert.Equal("LogoJapanese", TestGame.Find<LocalizingImageSelector>().GetComponent<Image>().sprite.name);
             Assert.Same(MonoSingleton<LocalizingStringManager>.Inst.FontJapanese, TestGame.Find<ItemListMusic>().musicTitle.font);
+
+            // Each language with a column has every text, and the sentences of the lobby and its popups read their keys.
+            foreach (SystemLanguage language in new[] { SystemLanguage.Korean, SystemLanguage.Japanese, SystemLanguage.Spanish })
+            {
+                TestGame.ToLobby(language: language);
+                LocalizingStringManager strings = MonoSingleton<LocalizingStringManager>.Inst;
+                Assert.All(Resources.Load<LangSheet>("LangSheet").dataArray, row => Assert.NotEmpty(strings.GetLangValue(row.Key)));
+                Assert.NotEqual("Ode to Joy", MonoSingleton<SongData>.Inst.dicMusic[1].musicTitle);
+                LocalizingText[] texts = Object.FindObjectsOfType<LocalizingText>();
+                Assert.All(texts, t => Assert.Equal(strings.GetLangValue(t.StringKey), t.GetComponent<Text>().text));
+                Assert.Subset(texts.Select(t => t.StringKey).ToHashSet(), new HashSet<string> { "LOBBY_NOTICE", "POPUP_GDPR_MESSAGE", "TOUCH_THIS", "LIST_MUSIC_NEW" });
+            }
 
             // A language without its own column reads English.
             TestGame.ToLobby(language: SystemLanguage.French);
