@@ -6,6 +6,7 @@ using System.Linq;
 using System.Reflection;
 using System.Text;
 using UnityEngine;
+using UnityEngine.Events;
 using UnityEngine.EventSystems;
 using UnityEngine.UI;
 using Object = UnityEngine.Object;
@@ -156,6 +157,8 @@ namespace Player
 
         // ---- press --------------------------------------------------------------------------
 
+        // Only what a touch reaches: a Button or Toggle, a method that an active Button, Toggle or
+        // InputField is wired to, a pointer handler, or the text of an InputField.
         void Press(List<string> args)
         {
             if (args.Count == 0)
@@ -175,10 +178,10 @@ namespace Player
                 output.WriteLine("no active object " + args[0]);
                 return;
             }
-            EngineHost.Touch();
             try
             {
                 if (args.Count == 1) Click(go);
+                else if (args[1] == "text") Type(preferred as InputField ?? go.GetComponent<InputField>(), args.Skip(2).ToList());
                 else Call(go, preferred, args[1], args.Skip(2).ToList());
             }
             catch (TargetInvocationException e) { EngineHost.HandleException(e.InnerException); }
@@ -198,6 +201,7 @@ namespace Player
         {
             Button button = go.GetComponent<Button>();
             Toggle toggle = go.GetComponent<Toggle>();
+            EngineHost.Touch();
             if (button) button.Press();
             else if (toggle) toggle.Press();
             else
@@ -208,6 +212,18 @@ namespace Player
             output.WriteLine("pressed " + Describe(go));
         }
 
+        void Type(InputField field, List<string> args)
+        {
+            if (!field || !field.IsActive() || !field.interactable || args.Count != 1)
+            {
+                output.WriteLine("refused: text is typed into an active InputField, as press <target> text <value>");
+                return;
+            }
+            EngineHost.Touch();
+            field.text = args[0];
+            output.WriteLine("typed \"" + args[0] + "\" into [" + field.gameObject.GetInstanceID() + "] " + field.name);
+        }
+
         void Call(GameObject go, Component preferred, string member, List<string> args)
         {
             IEnumerable<Component> components = go.GetComponents<Component>();
@@ -216,31 +232,37 @@ namespace Player
             {
                 Type type = c.GetType();
                 MethodInfo method = Pick(type.GetMethods(BindingFlags.Instance | BindingFlags.Public).Where(m => m.Name == member), args.Count);
-                if (method != null)
+                if (method == null) continue;
+                object[] values;
+                try
                 {
-                    object[] values = method.GetParameters().Select((p, i) => p.ParameterType == typeof(PointerEventData)
+                    values = method.GetParameters().Select((p, i) => p.ParameterType == typeof(PointerEventData)
                         ? new PointerEventData(EventSystem.current) : Convert(args[Math.Min(i, args.Count - 1)], p.ParameterType)).ToArray();
-                    object result = method.Invoke(c, values);
-                    if (result is System.Collections.IEnumerator routine && c is MonoBehaviour mb) mb.StartCoroutine(routine);
-                    output.WriteLine("called " + type.Name + "." + member + "(" + string.Join(", ", args) + ") on [" + go.GetInstanceID() + "] " + go.name);
-                    return;
                 }
-                PropertyInfo property = type.GetProperty(member, BindingFlags.Instance | BindingFlags.Public);
-                FieldInfo field = type.GetField(member, BindingFlags.Instance | BindingFlags.Public);
-                if (args.Count == 1 && property != null && property.CanWrite)
+                catch (Exception e) when (e is FormatException || e is InvalidCastException || e is OverflowException || e is ArgumentException)
                 {
-                    property.SetValue(c, Convert(args[0], property.PropertyType));
-                    output.WriteLine("set " + type.Name + "." + member + " = " + args[0] + " on [" + go.GetInstanceID() + "] " + go.name);
+                    output.WriteLine("refused: " + string.Join(" ", args) + " does not convert for " + type.Name + "." + member + " (" + e.Message + ")");
                     return;
                 }
-                if (args.Count == 1 && field != null)
+                if (!Touchable(c, member, values.Where(v => !(v is PointerEventData)).ToArray()))
                 {
-                    field.SetValue(c, Convert(args[0], field.FieldType));
-                    output.WriteLine("set " + type.Name + "." + member + " = " + args[0] + " on [" + go.GetInstanceID() + "] " + go.name);
+                    output.WriteLine("refused: no active button, toggle or input field is wired to " + type.Name + "." + member + "(" + string.Join(", ", args) + "), and it is no touch handler");
                     return;
                 }
+                EngineHost.Touch();
+                object result = method.Invoke(c, values);
+                if (result is System.Collections.IEnumerator routine && c is MonoBehaviour mb) mb.StartCoroutine(routine);
+                output.WriteLine("called " + type.Name + "." + member + "(" + string.Join(", ", args) + ") on [" + go.GetInstanceID() + "] " + go.name);
+                return;
             }
-            output.WriteLine("no public " + member + " taking " + args.Count + " argument(s) on " + go.name);
+            output.WriteLine("refused: no public method " + member + " taking " + args.Count + " argument(s) on " + go.name);
+        }
+
+        static bool Touchable(Component c, string member, object[] arguments)
+        {
+            if ((c is IPointerDownHandler && member == "OnPointerDown") || (c is IPointerUpHandler && member == "OnPointerUp")) return true;
+            return Object.FindObjectsOfType<Selectable>().Any(s => s.IsActive() && s.interactable &&
+                (s is Button b ? b.onClick : s is Toggle t ? t.onValueChanged : s is InputField f ? (UnityEventBase)f.onValueChanged : null)?.Calls(c, member, arguments) == true);
         }
 
         // A touch comes with its event data, so the overload taking it is preferred.

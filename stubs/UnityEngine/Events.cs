@@ -3,6 +3,7 @@
 // they are copied (and re-pointed) when an object is instantiated, runtime listeners are not.
 using System;
 using System.Collections.Generic;
+using System.Linq;
 using UnityEngine.SocialPlatforms;
 
 namespace UnityEngine.Events
@@ -26,6 +27,13 @@ namespace UnityEngine.Events
         public void AddPersistentListener(Object target, string methodName, params object[] fixedArguments)
         {
             persistent.Add(new PersistentCall { target = target, method = methodName, arguments = fixedArguments.Length > 0 ? fixedArguments : null });
+        }
+
+        // Whether target.method is wired here; a call wired with fixed arguments only for those.
+        public bool Calls(Object target, string methodName, object[] arguments)
+        {
+            return persistent.Any(call => ReferenceEquals(call.target, target) && call.method == methodName
+                && (call.arguments == null || call.arguments.SequenceEqual(arguments)));
         }
 
         internal UnityEventBase CloneWith(Func<Object, Object> remap)

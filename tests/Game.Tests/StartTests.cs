@@ -160,6 +160,17 @@ namespace Game.Tests
             Assert.Equal(1, PlayerPrefs.GetInt("GDPRNotice"));
             Assert.True(commands.Execute("press " + id + " OnEventClose"));
             Assert.Contains("no active object " + id, output.ToString());
+
+            // Only what a touch reaches: a wired button's method with its own arguments; no purchase check is passed.
+            Assert.True(commands.Execute("press UITopMenu OnPressButtonJewelShop"));
+            Assert.True(commands.Execute("press UIPopupJewelShopDiscount OnPressPurchaseButton 1"));
+            foreach (string refused in new[] { "PlayerDataManager VIP true", "PlayerDataManager IncreaseJewel 1000 ETC", "AdNetworkManager SetAdFree",
+                "UIPopupJewelShopDiscount OnPressPurchaseButton 9", "UIPopupJewelShopDiscount OnPressPurchaseButton two", "IAPManager ProcessPurchase x", "PopupManager text x" })
+                Assert.True(commands.Execute("press " + refused));
+            Assert.Equal(7, output.ToString().Split("refused: ").Length - 1);
+            Assert.Equal(1, TestGame.Logged("Purchase failed: "));
+            PlayerDataManager player = MonoSingleton<PlayerDataManager>.Inst;
+            Assert.True(player.JewelCount == 25 && !player.VIP && !MonoSingleton<AdNetworkManager>.Inst.AdFree);
             Assert.False(commands.Execute("quit"));
             Assert.EndsWith("uncaught exceptions: 0" + System.Environment.NewLine, output.ToString());
         }
