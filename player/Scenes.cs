@@ -30,7 +30,7 @@ namespace Player
         {
             GameObject splash = Obj("SceneFirstLoad", null, 0f, 0f, CanvasWidth, CanvasHeight);
             splash.AddComponent<SceneFirstLoad>();
-            Label("Title", splash.transform).gameObject.AddComponent<LocalizingText>().StringKey = "APP_NAME";
+            Label("Title", splash.transform, "", "APP_NAME");
 
             // The managers and the top menu stay for the whole run.
             GameObject root = Obj("Managers", null, 0f, 0f, CanvasWidth, CanvasHeight);
@@ -150,8 +150,8 @@ namespace Player
             Toggle tabLike = Tgl("TabLike", tabs.transform, false, lobby, "OnPressToggleTabMenu");
             tabMusic.group = group;
             tabLike.group = group;
-            Label("Label", tabMusic.transform, "Music").gameObject.AddComponent<LocalizingText>().StringKey = "TAB_MUSIC";
-            Label("Label", tabLike.transform, "Like").gameObject.AddComponent<LocalizingText>().StringKey = "TAB_LIKE";
+            Label("Label", tabMusic.transform, "Music", "TAB_MUSIC");
+            Label("Label", tabLike.transform, "Like", "TAB_LIKE");
             lobby.ToggleTabMenu = new[] { tabMusic, tabLike };
             lobby.ObjListMenus = new[] { SongList("MusicList", t, UILobby.TabMenu.Music), Inactive(SongList("LikeList", t, UILobby.TabMenu.Like)) };
 
