@@ -256,6 +256,7 @@ public class FFCrossPromotion : MonoSingleton<FFCrossPromotion>
                 Debug.Log("[XPM] completed download file : " + fileName);
             }
         }
+        www.Dispose();
     }
 
     /// <summary>

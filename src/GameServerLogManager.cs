@@ -65,13 +65,13 @@ public class GameServerLogManager : MonoBehaviour
             Debug.Log("advertisingId " + advertisingId + " " + trackingEnabled + " " + error);
             AdvertisingID = advertisingId;
 
+            //Send 1st Open Log
+            StartCoroutine(connectGameServer(true));
         };
-        // The advertising ID arrives asynchronously. The open log starts right after this, so its
-        // adId may still be unset.
-        Application.RequestAdvertisingIdentifierAsync(callback);
-
-        //Send 1st Open Log
-        StartCoroutine(connectGameServer(true));
+        // The advertising ID arrives asynchronously, so the open log waits for it; a platform
+        // without one never calls back and sends the open log at once.
+        if (!Application.RequestAdvertisingIdentifierAsync(callback))
+            StartCoroutine(connectGameServer(true));
 
         AppsFlyer.setAppsFlyerKey("YOUR_APPSFLYER_DEV_KEY");
         AppsFlyer.setAppID("YOUR_APP_ID"); // your app ID in iTunes

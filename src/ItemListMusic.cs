@@ -136,7 +136,7 @@ toggleMuteSound = true;
 ToggleLike.isOn = music.IsLike;
 toggleMuteSound = false;
 // First-run hint on song 1: the Animator is disabled so it can't override the endless scale pulse.
-if (MonoSingleton<PlayerDataManager>.Inst.TotalPlayCount == 0 && index == 1)
+if (MonoSingleton<PlayerDataManager>.Inst.TotalPlayCount == 0 && index == 1 && objTouchThis == null)
 {
 btnPlayTweener = BtnPlay.transform.DOScale(1.1f, 1f).SetLoops(-1);
 BtnPlay.GetComponent<Animator>().enabled = false;

@@ -439,7 +439,7 @@ public class PlayerDataManager : MonoSingleton<PlayerDataManager>
         if (checkFromatString == string.Empty)
             lastDailyBonusDateTime = DateTime.Now.AddDays(-1);
         else
-            lastDailyBonusDateTime = Convert.ToDateTime(checkFromatString);
+            lastDailyBonusDateTime = Convert.ToDateTime(checkFromatString, System.Globalization.CultureInfo.InvariantCulture);
 
         if (Utils.IsDifferentDay(lastDailyBonusDateTime))
         {
@@ -454,7 +454,7 @@ public class PlayerDataManager : MonoSingleton<PlayerDataManager>
 
     public void RecvDailyBonus()
     {
-        ObscuredPrefs.SetString("LastDailyBonus", DateTime.Now.ToString());
+        ObscuredPrefs.SetString("LastDailyBonus", DateTime.Now.ToString(System.Globalization.CultureInfo.InvariantCulture));
         int remainBonus = ObscuredPrefs.GetInt("RemainDailyBonus", dailyBonusRewardJewelCounts.Length);
         // Claims rewards in order: a remaining count of 2 pays index 0, then 1 pays index 1; a
         // count of 0 would index past the array end and throw.

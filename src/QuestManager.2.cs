@@ -30,9 +30,9 @@ public class QuestManager : MonoSingleton<QuestManager>
 
     private void SetNewQuest()
     {
-        // Written with the current culture's DateTime format and read back by Convert.ToDateTime,
-        // so both sides must parse the same way.
-        ObscuredPrefs.SetString(KEY_DAILY_QUEST_DATE, System.DateTime.Now.ToString());
+        // Written and read back in the invariant format, so a change of the device's language or
+        // region still parses it.
+        ObscuredPrefs.SetString(KEY_DAILY_QUEST_DATE, System.DateTime.Now.ToString(System.Globalization.CultureInfo.InvariantCulture));
         todayQuestData = new TodayQuestData();
         // Slot i draws only from rows whose Type is i + 1, so slot 0 is type 1, slot 2 is type 3.
         for (int i = 0; i < 3; i++)
@@ -57,7 +57,7 @@ public class QuestManager : MonoSingleton<QuestManager>
     {
         // With no stored date, the default is yesterday, so the first launch always draws a new
         // set.
-        var lastDate = System.Convert.ToDateTime(ObscuredPrefs.GetString(KEY_DAILY_QUEST_DATE, System.DateTime.Now.AddDays(-1).ToString()));
+        var lastDate = System.Convert.ToDateTime(ObscuredPrefs.GetString(KEY_DAILY_QUEST_DATE, System.DateTime.Now.AddDays(-1).ToString(System.Globalization.CultureInfo.InvariantCulture)), System.Globalization.CultureInfo.InvariantCulture);
         if (Utils.IsDifferentDay(lastDate))
         {
             SetNewQuest();
@@ -89,7 +89,7 @@ public class QuestManager : MonoSingleton<QuestManager>
 
     /// <summary>
     /// Adds clearCount to every quest of this clear type, capped at Param1. Example: Param1 10,
-    /// progress 8, clearCount 5 gives 10. Prefs are written only when a quest reaches its target.
+    /// progress 8, clearCount 5 gives 10. Prefs are written at each step.
     /// </summary>
     public void ClearQuest(QuestClearType clearType, int clearCount = 1)
     {
@@ -102,11 +102,11 @@ public class QuestManager : MonoSingleton<QuestManager>
                 if (todayQuestData.questDatas[i].progress < dicQuestSheetDatas[todayQuestData.questDatas[i].index].Param1)
                 {
                     todayQuestData.questDatas[i].progress = System.Math.Min(dicQuestSheetDatas[todayQuestData.questDatas[i].index].Param1, todayQuestData.questDatas[i].progress + clearCount);
+                    SaveQuestProgress();
                     if (todayQuestData.questDatas[i].isRecvReward == false)
                     {
                         if (todayQuestData.questDatas[i].progress == dicQuestSheetDatas[todayQuestData.questDatas[i].index].Param1)
                         {
-                            SaveQuestProgress();
                             // count makes several quests finishing on one call open a single
                             // banner.
                             if (count++ == 0)

@@ -24,7 +24,7 @@ public class UIFreeJewelByTime : MonoBehaviour
 	void Start()
 	{
 		// With no saved time, the default is a day ago, so the button is free at once.
-		lastRecvDateTime = Convert.ToDateTime(CodeStage.AntiCheat.ObscuredTypes.ObscuredPrefs.GetString("LastRecvFreeJewel", DateTime.Now.AddDays(-1).ToString()));
+		lastRecvDateTime = Convert.ToDateTime(CodeStage.AntiCheat.ObscuredTypes.ObscuredPrefs.GetString("LastRecvFreeJewel", DateTime.Now.AddDays(-1).ToString(System.Globalization.CultureInfo.InvariantCulture)), System.Globalization.CultureInfo.InvariantCulture);
 		TextRewardJewelCount.text = "+" + REWARD_JEWEL_COUNT;
 	}
 
@@ -66,7 +66,7 @@ public class UIFreeJewelByTime : MonoBehaviour
 		{
 			// The time is saved before the jewels are granted, starting the next five-minute wait.
 			lastRecvDateTime = DateTime.Now;
-			CodeStage.AntiCheat.ObscuredTypes.ObscuredPrefs.SetString("LastRecvFreeJewel", lastRecvDateTime.ToString());
+			CodeStage.AntiCheat.ObscuredTypes.ObscuredPrefs.SetString("LastRecvFreeJewel", lastRecvDateTime.ToString(System.Globalization.CultureInfo.InvariantCulture));
 
 			MonoSingleton<PlayerDataManager>.Inst.IncreaseJewel(REWARD_JEWEL_COUNT, AppEventManager.EarnedBy.Reward_AD);
 			var popup = MonoSingleton<PopupManager>.Inst.Open(PopupType.PopupRewardJewel) as UIPopupRewardJewel;

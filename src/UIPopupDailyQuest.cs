@@ -23,9 +23,6 @@ public class UIPopupDailyQuest : Popup
 
     void Start()
     {
-        // Opening this popup counts as one share-quest progress.
-        MonoSingleton<QuestManager>.Inst.ClearQuest(QuestClearType.SHARE_WITH_FRIENDS, 1);
-
         for (int i = 0; i < ObjsActiveByAllComplete.Length; ++i)
             ObjsActiveByAllComplete[i].SetActive(false);
 
@@ -112,15 +109,15 @@ public class UIPopupDailyQuest : Popup
             for (int i = 0; i < ObjsActiveByAllComplete.Length; ++i)
                 ObjsActiveByAllComplete[i].SetActive(true);
 
-            // After the all-clear reward is claimed its button is disabled and the ad prompt is
-            // logged.
+            // After the all-clear reward is claimed its button is disabled; until then the ad
+            // offer shows and its prompt is logged.
             if (MonoSingleton<QuestManager>.Inst.TodayQuestData.isAllCompleteRecvReward)
             {
                 ObjInfoAllCompleted.SetActive(true);
                 ButtonAllCompleteReward.interactable = false;
-
-                MonoSingleton<AppEventManager>.Inst.SendAppsFlyerEventRewardADPrompt(AppEventManager.AdPlacement.Daily_Quest);
             }
+            else
+                MonoSingleton<AppEventManager>.Inst.SendAppsFlyerEventRewardADPrompt(AppEventManager.AdPlacement.Daily_Quest);
         }
     }
 

@@ -44,8 +44,8 @@ public class UIPopupJewelShop : Popup {
 
         // With no stored date, the default is yesterday, so the first visit can earn the cat
         // bonus.
-        string lastJewelDateStr = CodeStage.AntiCheat.ObscuredTypes.ObscuredPrefs.GetString("LastJewelShopBonus", System.DateTime.Now.AddDays(-1).ToString());
-        DateTime last = Convert.ToDateTime(lastJewelDateStr);
+        string lastJewelDateStr = CodeStage.AntiCheat.ObscuredTypes.ObscuredPrefs.GetString("LastJewelShopBonus", System.DateTime.Now.AddDays(-1).ToString(System.Globalization.CultureInfo.InvariantCulture));
+        DateTime last = Convert.ToDateTime(lastJewelDateStr, System.Globalization.CultureInfo.InvariantCulture);
 
         if(Utils.IsDifferentDay(last))
             canRecvBonusJewel = true;
@@ -176,7 +176,7 @@ public class UIPopupJewelShop : Popup {
 
                 // The date is saved before granting, so the next Start sees today and withholds
                 // the bonus.
-                CodeStage.AntiCheat.ObscuredTypes.ObscuredPrefs.SetString("LastJewelShopBonus", DateTime.Now.ToString());
+                CodeStage.AntiCheat.ObscuredTypes.ObscuredPrefs.SetString("LastJewelShopBonus", DateTime.Now.ToString(System.Globalization.CultureInfo.InvariantCulture));
                 MonoSingleton<PlayerDataManager>.Inst.IncreaseJewel(BONUS_JEWEL_BY_PRESS_CAT, AppEventManager.EarnedBy.Jewel_Shop_Touch_Cat);
 
                 UIPopupRewardJewel popup = MonoSingleton<PopupManager>.Inst.Open(PopupType.PopupRewardJewel) as UIPopupRewardJewel;

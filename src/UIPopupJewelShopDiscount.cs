@@ -44,8 +44,8 @@ public class UIPopupJewelShopDiscount : Popup
 				this.itemNormal[i].textJewelPrice.text = MonoSingleton<IAPManager>.Inst.GetPrettyLocalizedPriceString(product.metadata.localizedPriceString);
 			}
 		}
-		string value = ObscuredPrefs.GetString("LastJewelShopBonus", DateTime.Now.AddDays(-1.0).ToString());
-		DateTime d = Convert.ToDateTime(value);
+		string value = ObscuredPrefs.GetString("LastJewelShopBonus", DateTime.Now.AddDays(-1.0).ToString(System.Globalization.CultureInfo.InvariantCulture));
+		DateTime d = Convert.ToDateTime(value, System.Globalization.CultureInfo.InvariantCulture);
 		if (Utils.IsDifferentDay(d))
 		{
 			this.canRecvBonusJewel = true;
@@ -155,7 +155,7 @@ public class UIPopupJewelShopDiscount : Popup
 		if (this.canRecvBonusJewel && ++this.catClickCount == 10)
 		{
 			this.canRecvBonusJewel = false;
-			ObscuredPrefs.SetString("LastJewelShopBonus", DateTime.Now.ToString());
+			ObscuredPrefs.SetString("LastJewelShopBonus", DateTime.Now.ToString(System.Globalization.CultureInfo.InvariantCulture));
 			MonoSingleton<PlayerDataManager>.Inst.IncreaseJewel(this.BONUS_JEWEL_BY_PRESS_CAT, AppEventManager.EarnedBy.Jewel_Shop_Touch_Cat);
 			UIPopupRewardJewel uIPopupRewardJewel = MonoSingleton<PopupManager>.Inst.Open(PopupType.PopupRewardJewel, null, null, null) as UIPopupRewardJewel;
 			if (uIPopupRewardJewel)

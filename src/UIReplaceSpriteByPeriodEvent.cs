@@ -5,7 +5,7 @@ using UnityEngine.UI;
 /// Event values start at 1, which maps to index 0. A value of 0 or one past the array's end leaves
 /// the sprite as authored.
 /// </summary>
-[RequireComponent(typeof(Sprite))]
+[RequireComponent(typeof(Image))]
 public class UIReplaceSpriteByPeriodEvent : MonoBehaviour
 {
     public Sprite[] replaceSprites = new Sprite[1];

@@ -73,10 +73,17 @@ namespace UnityEngine
 
         public static void Quit() { EngineHost.QuitRequested = true; }
 
+        // As on a device, the id arrives on a later frame.
         public static bool RequestAdvertisingIdentifierAsync(AdvertisingIdentifierCallback callback)
         {
-            callback(SystemInfo.deviceUniqueIdentifier, true, string.Empty);
+            EngineHost.Hidden<MonoBehaviour>("[AdvertisingIdentifier]").StartCoroutine(CallBackLater(callback));
             return true;
+        }
+
+        static System.Collections.IEnumerator CallBackLater(AdvertisingIdentifierCallback callback)
+        {
+            yield return null;
+            callback(SystemInfo.deviceUniqueIdentifier, true, string.Empty);
         }
     }
 

@@ -1,4 +1,5 @@
 using System.Collections.Generic;
+using System.Globalization;
 using System.Linq;
 using CodeStage.AntiCheat.ObscuredTypes;
 using UnityEngine;
@@ -164,6 +165,8 @@ namespace Game.Tests
         [Fact]
         public void DailyBonusIsFreeFirstThenByAdAndOnlyOnceADay()
         {
+            CultureInfo culture = CultureInfo.CurrentCulture;
+            CultureInfo.CurrentCulture = new CultureInfo("en-US");
             TestGame.ToLobby();
             UIPopupDailyBonus bonus = TestGame.Find<UIPopupDailyBonus>();
             Assert.True(bonus.ObjButtonClaim.activeSelf && !bonus.ObjButtonViewAD.activeSelf);
@@ -187,11 +190,15 @@ namespace Game.Tests
             TestGame.Seconds(0.6f);
             Assert.Null(TestGame.Find<UIPopupDailyBonus>());
 
-            // The same day there is nothing left to claim; the next day the free claim is back.
-            TestGame.Relaunch();
+            // The same day there is nothing left to claim, also after the device's region changed;
+            // the next day the free claim is back.
+            CultureInfo.CurrentCulture = new CultureInfo("de-DE");
+            try { TestGame.Relaunch(); }
+            finally { CultureInfo.CurrentCulture = culture; }
+            Assert.Equal(0, EngineHost.ExceptionCount);
             Assert.DoesNotContain(PopupType.PopupDailyBonus, TestGame.OpenPopups());
             Assert.Equal(0, MonoSingleton<PlayerDataManager>.Inst.GetDailyBonusRemainCount());
-            ObscuredPrefs.SetString("LastDailyBonus", System.DateTime.Now.AddDays(-1).ToString());
+            ObscuredPrefs.SetString("LastDailyBonus", System.DateTime.Now.AddDays(-1).ToString(CultureInfo.InvariantCulture));
             TestGame.Relaunch();
             TestGame.Frames(1);
             Assert.True(TestGame.Find<UIPopupDailyBonus>().ObjButtonClaim.activeSelf);
@@ -211,6 +218,12 @@ namespace Game.Tests
             TestGame.CloseAllPopups();
             GameObject alarm = quests.objDailyQuestClearAlarm;
             Assert.False(alarm.activeSelf);
+            // Opening the popup shares nothing: the share button stays.
+            TestGame.Find<UITopMenu>().OnPressButtonDailyQuest();
+            TestGame.Frames(1);
+            Assert.Equal(0, quests.TodayQuestData.questDatas[2].progress);
+            Assert.True(TestGame.Popup<UIPopupDailyQuest>().ObjShareButton.activeSelf);
+            TestGame.CloseAllPopups();
 
             TestGame.Find<UITopMenu>().OnPressButtonShareWithFriends();
             TestGame.Popup<Popup>().OnEventOK();
@@ -224,6 +237,11 @@ namespace Game.Tests
             TestGame.CloseAllPopups();
 
             Play.GiveUp(2).OnPressButtonGoToLobby();
+            // A quest partway done keeps its progress on a relaunch the same day.
+            TestGame.Relaunch();
+            quests = MonoSingleton<QuestManager>.Inst;
+            alarm = quests.objDailyQuestClearAlarm;
+            Assert.Equal(new[] { 1, 0, 1 }, quests.TodayQuestData.questDatas.Select(q => q.progress));
             TestGame.CloseAllPopups();
             Play.OpenSong(2);
             Play.StartRow().OnPressButtonGameStartEndlessMode();
@@ -261,7 +279,7 @@ namespace Game.Tests
             Assert.True(quests.TodayQuestData.isAllCompleteRecvReward);
 
             // Back on another day, a new set is drawn.
-            ObscuredPrefs.SetString("LastDailyQuestDate", System.DateTime.Now.AddDays(-1).ToString());
+            ObscuredPrefs.SetString("LastDailyQuestDate", System.DateTime.Now.AddDays(-1).ToString(CultureInfo.InvariantCulture));
             EngineHost.SendToAll("OnApplicationPause", false);
             Assert.False(quests.TodayQuestData.isAllCompleteRecvReward);
             Assert.All(quests.TodayQuestData.questDatas, q => Assert.Equal(0, q.progress));
@@ -307,7 +325,7 @@ namespace Game.Tests
             Assert.Matches("^0[45]:[0-5][0-9]$", widget.TextRemainTime.text);
 
             // Five minutes later it is free again.
-            ObscuredPrefs.SetString("LastRecvFreeJewel", System.DateTime.Now.AddMinutes(-5).ToString());
+            ObscuredPrefs.SetString("LastRecvFreeJewel", System.DateTime.Now.AddMinutes(-5).ToString(CultureInfo.InvariantCulture));
             TestGame.Relaunch();
             Play.GiveUp(1).OnPressButtonGoToLobby();
             TestGame.Frames(1);

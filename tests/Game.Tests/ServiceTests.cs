@@ -100,6 +100,8 @@ namespace Game.Tests
             TestGame.Until(() => server.Received("/log_ng/").Length == 1 && PlayerPrefs.GetString("CountryCode") != "");
             Assert.Equal("first", (string)server.Received("/log_ng/")[0]["body"]["COMMON"]["byEvent"]);
             Assert.Equal(SystemInfo.deviceUniqueIdentifier, (string)server.Received("/log_ng/")[0]["body"]["COMMON"]["deviceId"]);
+            // The open log waits for the advertising id, which comes a frame later.
+            Assert.Equal(SystemInfo.deviceUniqueIdentifier, (string)server.Received("/log_ng/")[0]["body"]["COMMON"]["adId"]);
             Assert.Equal("BR", PlayerPrefs.GetString("CountryCode"));
 
             // Back after more than 30 minutes away: the resume log.
