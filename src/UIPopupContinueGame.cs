@@ -220,15 +220,15 @@ public class UIPopupContinueGame : Popup
     public void OnPressOneTimeFree()
     {
         SoundSFX.Play(SFXIndex.Click);
-        Revive(isReviveForAd: false);
+        Revive(isReviveForAd: false, isReviveForFree: true);
     }
 
-    private void Revive(bool isReviveForAd)
+    private void Revive(bool isReviveForAd, bool isReviveForFree = false)
     {
         OnEventOK();
 
         MonoSingleton<AppEventManager>.Inst.SendAppEventGameContinued(MonoSingleton<GameManager>.Inst.tier, (int)MonoSingleton<GameManager>.Inst.curBPM, MonoSingleton<GameManager>.Inst.retryCount,
-            isReviveForAd ? "AD" : "Jewel", isReviveForAd ? 0 : priceOfRevive, MonoSingleton<SongParser>.Inst.curMusic.musicTitle, MonoSingleton<SongParser>.Inst.curMusic.index);
+            isReviveForAd ? "AD" : isReviveForFree ? "Free" : "Jewel", isReviveForAd || isReviveForFree ? 0 : priceOfRevive, MonoSingleton<SongParser>.Inst.curMusic.musicTitle, MonoSingleton<SongParser>.Inst.curMusic.index);
 
         // Completed is set before OnEventClose so the closing conversion event reports the
         // finished ad.
