@@ -1,124 +1,172 @@
-using UnityEngine;
+using CodeStage.AntiCheat.ObscuredTypes;
 using System.Collections.Generic;
-using System;
-
-public enum QuestClearType
-{
-    NONE,
-
-    /// <summary>
-    /// P1 : 클리어해야 하는 플레이수 기입
-    /// 내용 : 타일뒤집기 게임 playing 이벤트 카운트
-    /// </summary>
-    PLAY,
-
-    /// <summary>
-    /// P1 : 날짜 기입
-    /// (번외, 퀘스트 진행 로컬 적용에서 날짜 바뀌었을시 퀘스트 초기화.)
-    /// 내용 : 게임 끄고 다음날 처음 // 일일 초기화
-    /// </summary>
-    LOGIN_DAY,
-
-    /// <summary>
-    /// P1 : 클리어해야 하는 타일 셋트 기입
-    /// 내용 : 타일셋트 선택시 이벤트 카운트
-    /// </summary>
-    SKIN_CHANGE,
-
-    /// <summary>
-    /// P1 : 리뷰에 대한 체크값 초기값은 0 이며, 리뷰 제출시 1로 만들어서 클리어 처리한다. ex)값이 1 이상일때 클리어처리..
-    /// </summary>
-    APP_RATE,
-
-
-    /// <summary>
-    /// P1 : 무시하는 문자열 ex) CLEAN
-    /// 
-    /// 내용 : 일일 퀘스트 전체 완료후 보상 받기
-    /// </summary>
-    QUEST_ALL_CLEAR,
-
-    /// <summary>
-    /// 퀘스트 바로 완료
-    /// </summary>
-    JUST_CLEAR,
-
-    /// <summary>
-    /// p1 : mission_XXX /// set 최신화
-    /// 
-    /// 
-    /// p2 : all clear 
-    /// 
-    /// 미션팩 전부 클리어 체크
-    /// 
-    /// </summary>
-    MISSION_COMPLETE_COUNT,
-
-    /// <summary>
-    /// 음악 프리뷰 플레이 횟수
-    /// </summary>
-    MISSION_PACK_PREVIEW,
-
-    SHARE_WITH_FRIENDS,
-
-    PLAY_SONG_NORMAL,
-    PLAY_SONG_HARD,
-    GET_SONG_STAR_COUNT,
-    GET_SONG_CROWN_COUNT,
-
-    PLAY_SONG = PLAY
-}
+using UnityEngine;
 
 /// <summary>
-/// Serialized progress for one quest row.
+/// Draws three daily quests, one from each sheet Type 1 to 3. Keeps their progress in ObscuredPrefs
+/// under "DailyQuestProgress" and the draw time under KEY_DAILY_QUEST_DATE.
 /// </summary>
-[Serializable]
-public class QuestData
+public class QuestManager : MonoSingleton<QuestManager>
 {
-    ///해당 색인은 Quest.xls 참조.
-    public int index;
+    public GameObject objDailyQuestClearAlarm;
+    private TodayQuestData todayQuestData;
+    private readonly string KEY_DAILY_QUEST_DATE = "LastDailyQuestDate";
+    private Dictionary<int, QuestSheetCustomData> dicQuestSheetDatas = new Dictionary<int, QuestSheetCustomData>();
+    public TodayQuestData TodayQuestData { get { return todayQuestData; } }
 
-    ///해당 색인에 대한 처리 현황                                                                                                              
-    public int progress;
-
-    /// <summary>
-    /// 인식을 제외하지 않은 True, False로 뜨거나 처리가 안일어 나게 하는 설계
-    /// </summary>
-    public bool isRecvReward;
-    /// <summary>
-    /// A new record starts with no progress and no reward received.
-    /// </summary>
-    public QuestData(int index)
+    private void Start()
     {
-        this.index = index;
-        this.progress = 0;
-        this.isRecvReward = false;
+        var questSheet = Resources.Load<QuestSheet>("QuestSheet");
+        for (int i = 0; i < questSheet.dataArray.Length; i++)
+        {
+            // Keyed by sheet Index, the value each QuestData stores. Dictionary.Add throws on a
+            // repeated Index, so sheet indexes must be unique.
+            dicQuestSheetDatas.Add(questSheet.dataArray[i].Index, new QuestSheetCustomData(questSheet.dataArray[i]));
+        }
+        // Must run before ExistRecvReward, which reads todayQuestData.
+        CheckRefreshQuest();
+        objDailyQuestClearAlarm.SetActive(ExistRecvReward());
     }
-}
 
-/// <summary>
-/// One day's quest records plus the flag for the all-clear reward.
-/// </summary>
-[Serializable]
-public class TodayQuestData
-{
-    public bool isAllCompleteRecvReward;
-    public List<QuestData> questDatas = new List<QuestData>();
-}
-
-[Serializable]
-public class QuestSheetCustomData : QuestSheetData
-{
-    public QuestClearType questClearType;
-
-    public QuestSheetCustomData(QuestSheetData sheet)
+    private void SetNewQuest()
     {
-        Index = sheet.Index;
-        Type = sheet.Type;
-        Cleartype = sheet.Cleartype;
-        Jewel = sheet.Jewel;
-        Param1 = sheet.Param1;
-        // Parsing ignores case but throws when Cleartype names no QuestClearType member.
-        questClearType = (QuestClearType)Enum.Parse(typeof(QuestClearType), sheet.Cleartype, true);
+        // Written and read back in the invariant format, so a change of the device's language or
+        // region still parses it.
+        ObscuredPrefs.SetString(KEY_DAILY_QUEST_DATE, System.DateTime.Now.ToString(System.Globalization.CultureInfo.InvariantCulture));
+        todayQuestData = new TodayQuestData();
+        // Slot i draws only from rows whose Type is i + 1, so slot 0 is type 1, slot 2 is type 3.
+        for (int i = 0; i < 3; i++)
+        {
+            List<int> listIndex = new List<int>();
+            foreach (var item in dicQuestSheetDatas.Values)
+            {
+                if (item.Type == i + 1)
+                    listIndex.Add(item.Index);
+            }
+            // If no row has that type, the slot falls back to quest index 1.
+            int questIndex = 1;
+            if (listIndex.Count > 0)
+                questIndex = listIndex[Random.Range(0, listIndex.Count)];
+
+            todayQuestData.questDatas.Add(new QuestData(questIndex));
+        }
+        SaveQuestProgress();
+    }
+
+    private void CheckRefreshQuest(bool isResume = false)
+    {
+        // With no stored date, the default is yesterday, so the first launch always draws a new
+        // set.
+        var lastDate = System.Convert.ToDateTime(ObscuredPrefs.GetString(KEY_DAILY_QUEST_DATE, System.DateTime.Now.AddDays(-1).ToString(System.Globalization.CultureInfo.InvariantCulture)), System.Globalization.CultureInfo.InvariantCulture);
+        if (Utils.IsDifferentDay(lastDate))
+        {
+            SetNewQuest();
+            // An open daily quest popup still shows the old set, so it is closed after a redraw.
+            if (MonoSingleton<PopupManager>.Inst.CurrentPopupType == PopupType.PopupDailyQuest)
+            {
+                MonoSingleton<PopupManager>.Inst.CurrentPopup.OnEventClose();
+            }
+        }
+        else if (!isResume)
+        {
+            todayQuestData = JsonUtility.FromJson<TodayQuestData>(ObscuredPrefs.GetString("DailyQuestProgress", string.Empty));
+        }
+    }
+
+    private void OnApplicationPause(bool pause)
+    {
+        if (pause == false)
+        {
+            CheckRefreshQuest(true);
+        }
+    }
+
+    private void SaveQuestProgress()
+    {
+        Debug.Log(JsonUtility.ToJson(todayQuestData));
+        ObscuredPrefs.SetString("DailyQuestProgress", JsonUtility.ToJson(todayQuestData));
+    }
+
+    /// <summary>
+    /// Adds clearCount to every quest of this clear type, capped at Param1. Example: Param1 10,
+    /// progress 8, clearCount 5 gives 10. Prefs are written at each step.
+    /// </summary>
+    public void ClearQuest(QuestClearType clearType, int clearCount = 1)
+    {
+        int count = 0;
+        for (int i = 0; i < todayQuestData.questDatas.Count; i++)
+        {
+            if (dicQuestSheetDatas[todayQuestData.questDatas[i].index].questClearType == clearType)
+            {
+                int param = dicQuestSheetDatas[todayQuestData.questDatas[i].index].Param1;
+                if (todayQuestData.questDatas[i].progress < dicQuestSheetDatas[todayQuestData.questDatas[i].index].Param1)
+                {
+                    todayQuestData.questDatas[i].progress = System.Math.Min(dicQuestSheetDatas[todayQuestData.questDatas[i].index].Param1, todayQuestData.questDatas[i].progress + clearCount);
+                    SaveQuestProgress();
+                    if (todayQuestData.questDatas[i].isRecvReward == false)
+                    {
+                        if (todayQuestData.questDatas[i].progress == dicQuestSheetDatas[todayQuestData.questDatas[i].index].Param1)
+                        {
+                            // count makes several quests finishing on one call open a single
+                            // banner.
+                            if (count++ == 0)
+                            {
+                                BannerQuestProgress banner = MonoSingleton<BannerManager>.Inst.Open(BannerType.QuestProgress) as BannerQuestProgress;
+                                banner.SetQuestIndex(dicQuestSheetDatas[todayQuestData.questDatas[i].index], todayQuestData.questDatas[i].progress);
+                                objDailyQuestClearAlarm.SetActive(true);
+                            }
+                        }
+                    }
+                }
+            }
+        }
+    }
+    public QuestSheetCustomData GetQuestSheetCustomData(int questIndex)
+    {
+        return dicQuestSheetDatas[questIndex];
+    }
+    public void RecvReward(int listIndex)
+    {
+        MonoSingleton<PlayerDataManager>.Inst.IncreaseJewel(dicQuestSheetDatas[todayQuestData.questDatas[listIndex].index].Jewel, AppEventManager.EarnedBy.Daily_Quest);
+        todayQuestData.questDatas[listIndex].isRecvReward = true;
+        SaveQuestProgress();
+        objDailyQuestClearAlarm.SetActive(ExistRecvReward());
+    }
+
+    public void RecvAllCompleteReward(bool byAD)
+    {
+        // Watching an ad doubles the bonus: a count of 5 pays 10 gems.
+        if (byAD)
+            MonoSingleton<PlayerDataManager>.Inst.IncreaseJewel(MonoSingleton<PlayerDataManager>.Inst.dailyQuestAllClearRewardJewelCount * 2, AppEventManager.EarnedBy.Daily_Quest_All_Complete_By_AD);
+        else
+            MonoSingleton<PlayerDataManager>.Inst.IncreaseJewel(MonoSingleton<PlayerDataManager>.Inst.dailyQuestAllClearRewardJewelCount,AppEventManager.EarnedBy.Daily_Quest_All_Complete);
+        todayQuestData.isAllCompleteRecvReward = true;
+        SaveQuestProgress();
+        objDailyQuestClearAlarm.SetActive(false);
+    }
+
+    /// <summary>
+    /// True when a completed quest (progress at or above Param1) is unclaimed, or when every quest
+    /// is complete and the all-clear bonus is unclaimed.
+    /// </summary>
+    public bool ExistRecvReward()
+    {
+        int completeCount = 0;
+        foreach (var item in todayQuestData.questDatas)
+        {
+            if (item.progress >= dicQuestSheetDatas[item.index].Param1)
+            {
+                completeCount++;
+                if (item.isRecvReward == false)
+                {
+                    return true;
+                }
+            }
+        }
+        if (completeCount == todayQuestData.questDatas.Count && todayQuestData.isAllCompleteRecvReward == false)
+        {
+            return true;
+        }
+        return false;
     }
 }
