@@ -39,32 +39,32 @@ return;
 // Pre-increment: the offer fires on the 2nd, 4th, 6th... tile unlock of the session.
 if (++tileUnlockCountAtSession % 2 == 0)
 {
-int num = 0;
+int unlockedTileCount = 0;
 for (int i = 0; i < MonoSingleton<TileData>.Inst.tileDatas.dataArray.Length; i++)
 {
 // Counts tiles with LockType 0 in dicTileSheetData, skipping those whose sheet Locktype is "Free".
 if (MonoSingleton<TileData>.Inst.dicTileSheetData[MonoSingleton<TileData>.Inst.tileDatas.dataArray[i].Index].LockType == 0 && MonoSingleton<TileData>.Inst.tileDatas.dataArray[i].Locktype != "Free")
 {
-num++;
+unlockedTileCount++;
 }
 }
-Debug.Log("Tile Unlock count = " + num);
-// 0–6 tiles gives 1, 7–12 gives 2, 13+ gives 3; popup type is 17 + (num2 - 1), so 13 tiles opens
-// type 19.
-int num2 = 1;
-if (num >= 13)
+Debug.Log("Tile Unlock count = " + unlockedTileCount);
+// 0–6 tiles gives 1, 7–12 gives 2, 13+ gives 3; the popup is PopupSpecialPack_1 + (packageIndex - 1),
+// so 13 tiles opens PopupSpecialPack_3.
+int packageIndex = 1;
+if (unlockedTileCount >= 13)
 {
-num2 = 3;
+packageIndex = 3;
 }
-else if (num >= 7)
+else if (unlockedTileCount >= 7)
 {
-num2 = 2;
+packageIndex = 2;
 }
-Debug.LogWarning("TilePackage : " + num2);
+Debug.LogWarning("TilePackage : " + packageIndex);
 // Post-increment: the popup opens only while the static counter is still 0.
 if (UIPopupTileCollection.PackagePopupOpendCount++ == 0)
 {
-MonoSingleton<PopupManager>.Inst.Open((PopupType)(17 + (num2 - 1)));
+MonoSingleton<PopupManager>.Inst.Open(PopupType.PopupSpecialPack_1 + (packageIndex - 1));
 }
 }
 }
@@ -76,31 +76,31 @@ return false;
 }
 if (++musicUnlockCountAtSession % 2 == 0)
 {
-int num = 0;
+int unlockedSongCount = 0;
 for (int i = 0; i < MonoSingleton<SongData>.Inst.SongDatas.dataArray.Length; i++)
 {
 // Counts songs flagged Locked == 1 in the sheet that are no longer locked.
 if (MonoSingleton<SongData>.Inst.SongDatas.dataArray[i].Locked == 1 && !MonoSingleton<SongData>.Inst.dicMusic[MonoSingleton<SongData>.Inst.SongDatas.dataArray[i].Index].IsLocked)
 {
-num++;
+unlockedSongCount++;
 }
 }
-Debug.Log("Music Unlock count = " + num);
+Debug.Log("Music Unlock count = " + unlockedSongCount);
 // 0–10 songs gives 4, 11–20 gives 5, 21+ gives 6, i.e. popup types 20 to 22.
-int num2 = 4;
-if (num >= 21)
+int packageIndex = 4;
+if (unlockedSongCount >= 21)
 {
-num2 = 6;
+packageIndex = 6;
 }
-else if (num >= 11)
+else if (unlockedSongCount >= 11)
 {
-num2 = 5;
+packageIndex = 5;
 }
-Debug.LogWarning("TilePackage : " + num2);
+Debug.LogWarning("TilePackage : " + packageIndex);
 // Returns true only when the popup opened; closeEvent then runs on close, so the caller must not
 // run it again.
-UIPopupSpecialPackSong uIPopupSpecialPackSong = MonoSingleton<PopupManager>.Inst.Open((PopupType)(17 + (num2 - 1))) as UIPopupSpecialPackSong;
-uIPopupSpecialPackSong.actionCloseEvent = closeEvent;
+UIPopupSpecialPackSong popupSpecialPackSong = MonoSingleton<PopupManager>.Inst.Open(PopupType.PopupSpecialPack_1 + (packageIndex - 1)) as UIPopupSpecialPackSong;
+popupSpecialPackSong.actionCloseEvent = closeEvent;
 return true;
 }
 return false;
@@ -111,10 +111,10 @@ public void OnEventRewardJewelByWatchAD()
 // ad opens the offer.
 if (!alreadyBuyPackageJewel && ++watchADCountAtSession % 3 == 0)
 {
-// 7 maps to popup type 23.
-int num = 7;
-Debug.LogWarning("JewelPackage : " + num);
-MonoSingleton<PopupManager>.Inst.Open((PopupType)(17 + (num - 1)));
+// 7 maps to popup type PopupSpecialPack_7.
+int packageIndex = 7;
+Debug.LogWarning("JewelPackage : " + packageIndex);
+MonoSingleton<PopupManager>.Inst.Open(PopupType.PopupSpecialPack_1 + (packageIndex - 1));
 }
 }
 public void BuySuccessPackage(int index)
@@ -126,8 +126,6 @@ if (category == null)
 {
 return;
 }
-int i;
-int num;
 switch (category)
 {
 default:
@@ -135,7 +133,7 @@ default:
 return;
 }
 case "tile":
-for (i = 0; i < dicPackageSheetData[index].Rewardlist.Length; i++)
+for (int i = 0; i < dicPackageSheetData[index].Rewardlist.Length; i++)
 {
 int rewardIndex = dicPackageSheetData[index].Rewardlist[i];
 MonoSingleton<AppEventManager>.Inst.SendAppEventTileUnlocked("Package", 0, MonoSingleton<LocalizingStringManager>.Inst.GetLangValue("CAT_NAME_" + rewardIndex), rewardIndex);
@@ -150,24 +148,24 @@ ObscuredPrefs.SetBool(KEY_BUY_PACKAGE_TILE, true);
 break;
 case "music":
 {
-for (num = 0; num < dicPackageSheetData[index].Rewardlist.Length; num++)
+for (int i = 0; i < dicPackageSheetData[index].Rewardlist.Length; i++)
 {
-int num2 = dicPackageSheetData[index].Rewardlist[num];
+int rewardIndex = dicPackageSheetData[index].Rewardlist[i];
 PlayerPrefsX.SetInt(MonoSingleton<AppEventManager>.Inst.KEY_UNLOCKED_SONGS_COUNT, ++AppEventManager.m_TempBox.UnlockedSongsCount);
-MonoSingleton<AppEventManager>.Inst.SendAppEventSongUnlocked("Package", 0, MonoSingleton<SongData>.Inst.dicMusic[num2].musicTitle, num2, "Lobby");
-MonoSingleton<SongData>.Inst.SetLock(num2, false);
+MonoSingleton<AppEventManager>.Inst.SendAppEventSongUnlocked("Package", 0, MonoSingleton<SongData>.Inst.dicMusic[rewardIndex].musicTitle, rewardIndex, "Lobby");
+MonoSingleton<SongData>.Inst.SetLock(rewardIndex, false);
 }
 if (dicPackageSheetData[index].Jewel > 0)
 {
 MonoSingleton<PlayerDataManager>.Inst.IncreaseJewel(dicPackageSheetData[index].Jewel, AppEventManager.EarnedBy.Music_Package);
 }
 // Open song lists are refreshed so the newly unlocked songs show.
-UIListMusic[] array = Object.FindObjectsOfType<UIListMusic>();
-if (array != null)
+UIListMusic[] listMusics = Object.FindObjectsOfType<UIListMusic>();
+if (listMusics != null)
 {
-for (int j = 0; j < array.Length; j++)
+for (int j = 0; j < listMusics.Length; j++)
 {
-array[j].Refresh();
+listMusics[j].Refresh();
 }
 }
 UIListMusic.likeMusicDirtyChanged = true;
