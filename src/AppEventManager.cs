@@ -384,15 +384,15 @@ public class AppEventManager : MonoSingleton<AppEventManager>
 
         // Tier mapping: -1 becomes "Failed", 0, 1 and 2 become "1 Star" to "3 Star", and 3 or more
         // becomes "Endless Mode". The initial "ETC" is always overwritten.
-        string str_tier = "ETC";
+        string endState = "ETC";
         if (tier == -1)
-            str_tier = "Failed";
+            endState = "Failed";
         else if (tier < 3)
-            str_tier = (tier + 1).ToString() + " Star";
+            endState = (tier + 1).ToString() + " Star";
         else
-            str_tier = "Endless Mode";
+            endState = "Endless Mode";
 
-        args["END_STATE"] = str_tier;
+        args["END_STATE"] = endState;
         // Follows the same threshold of 3, so "Failed" (tier -1) reports "NO".
         args["IS_ENDLESS_MODE"] = tier < 3 ? "NO" : "YES";
         args["BPM_FINAL"] = curBPM;
@@ -440,15 +440,15 @@ public class AppEventManager : MonoSingleton<AppEventManager>
 
         // Same tier mapping as SendAppEventGameEnded. Change both together so END_STATE means the
         // same thing in both events.
-        string str_tier = "ETC";
+        string endState = "ETC";
         if (tier == -1)
-            str_tier = "Failed";
+            endState = "Failed";
         else if (tier < 3)
-            str_tier = (tier + 1).ToString() + " Star";
+            endState = (tier + 1).ToString() + " Star";
         else
-            str_tier = "Endless Mode";
+            endState = "Endless Mode";
 
-        args["END_STATE"] = str_tier;
+        args["END_STATE"] = endState;
         args["IS_ENDLESS_MODE"] = tier < 3 ? "NO" : "YES";
         args["BPM_CURRENT"] = curBPM;
         args["BPM_BASE"] = MonoSingleton<SongParser>.Inst.bpm;

@@ -243,8 +243,8 @@ public class FFCrossPromotion : MonoSingleton<FFCrossPromotion>
                     File.Delete(path);
                 }
 
-                string prevPath = PlayerPrefs.GetString(source.ToString() + "Name", string.Empty);
-                string prevFilePath = GetCachePath(prevPath);
+                string prevFileName = PlayerPrefs.GetString(source.ToString() + "Name", string.Empty);
+                string prevFilePath = GetCachePath(prevFileName);
                 if (prevFilePath != null && File.Exists(prevFilePath))
                 {
                     File.Delete(prevFilePath);

@@ -35,8 +35,8 @@ public class SceneLobby : SceneClass
         // stored afterwards, so the updated-song flag is raised once per new version.
         if(MonoSingleton<SceneControlManager>.Inst.OldSceneType == SceneType.FirstLoad)
         {
-            string appVersion = PlayerPrefs.GetString("PrevAppVersion", string.Empty);
-            if (appVersion == string.Empty || appVersion != GlobalSetting.ConfigData.AppVersion)
+            string prevAppVersion = PlayerPrefs.GetString("PrevAppVersion", string.Empty);
+            if (prevAppVersion == string.Empty || prevAppVersion != GlobalSetting.ConfigData.AppVersion)
                 OpenPopupUpdatedSong = true;
 
             PlayerPrefs.SetString("PrevAppVersion", GlobalSetting.ConfigData.AppVersion);

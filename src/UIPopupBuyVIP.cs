@@ -87,13 +87,13 @@ public class UIPopupBuyVIP : Popup
         MonoSingleton<PlayerDataManager>.Inst.SetVIP();
         MonoSingleton<PlayerDataManager>.Inst.IncreaseJewel(1000, AppEventManager.EarnedBy.ETC);
 
-        var listArray = FindObjectsOfType<UIListMusic>();
+        var listMusics = FindObjectsOfType<UIListMusic>();
 
-        if (listArray != null)
+        if (listMusics != null)
         {
-            for (int i = 0; i < listArray.Length; i++)
+            for (int i = 0; i < listMusics.Length; i++)
             {
-                listArray[i].Refresh();
+                listMusics[i].Refresh();
             }
         }
         UIListMusic.likeMusicDirtyChanged = true;

@@ -44,31 +44,31 @@ public class UIPopupPeriodEvent : Popup
 	{
 		if (!string.IsNullOrEmpty(this.strRewardTileList))
 		{
-			string[] array = this.strRewardTileList.Split(new char[]
+			string[] rewardTiles = this.strRewardTileList.Split(new char[]
 			{
 				','
 			});
-			for (int i = 0; i < array.Length; i++)
+			for (int i = 0; i < rewardTiles.Length; i++)
 			{
-				int item = 0;
-				if (int.TryParse(array[i], out item))
+				int tileIndex = 0;
+				if (int.TryParse(rewardTiles[i], out tileIndex))
 				{
-					this.listRewardTile.Add(item);
+					this.listRewardTile.Add(tileIndex);
 				}
 			}
 		}
 		if (!string.IsNullOrEmpty(this.strRewardMusicList))
 		{
-			string[] array2 = this.strRewardMusicList.Split(new char[]
+			string[] rewardMusics = this.strRewardMusicList.Split(new char[]
 			{
 				','
 			});
-			for (int j = 0; j < array2.Length; j++)
+			for (int j = 0; j < rewardMusics.Length; j++)
 			{
-				int item2 = 0;
-				if (int.TryParse(array2[j], out item2))
+				int musicIndex = 0;
+				if (int.TryParse(rewardMusics[j], out musicIndex))
 				{
-					this.listRewardMusic.Add(item2);
+					this.listRewardMusic.Add(musicIndex);
 				}
 			}
 		}
@@ -80,14 +80,14 @@ public class UIPopupPeriodEvent : Popup
 		Product product = MonoSingleton<IAPManager>.Inst.GetProduct(11 + (int)this.periodEvent - 2);
 		if (product != null)
 		{
-			float num = (float)product.metadata.localizedPrice / ((100f - this.DiscountRate) / 100f);
+			float orgPrice = (float)product.metadata.localizedPrice / ((100f - this.DiscountRate) / 100f);
 			if (this.TextOrgPrice != null)
 			{
 				this.TextOrgPrice.text = string.Concat(new object[]
 				{
 					product.metadata.isoCurrencyCode,
 					" ",
-					num
+					orgPrice
 				});
 			}
 			this.TextPrice.text = MonoSingleton<IAPManager>.Inst.GetPrettyLocalizedPriceString(product.metadata.localizedPriceString);
@@ -102,8 +102,8 @@ public class UIPopupPeriodEvent : Popup
 
 	private void Update()
 	{
-		int num = Mathf.Max(0, (int)(this.endDateTime - DateTime.Now).TotalSeconds);
-		this.TextRemainTime.text = Utils.GetTimeFormat(num);
+		int remainSeconds = Mathf.Max(0, (int)(this.endDateTime - DateTime.Now).TotalSeconds);
+		this.TextRemainTime.text = Utils.GetTimeFormat(remainSeconds);
 	}
 
 	public void OnEventPressBuy()
@@ -135,33 +135,33 @@ public class UIPopupPeriodEvent : Popup
 		PlayerDataManager.SetBuyPeriodEventPack(this.periodEvent);
 		for (int i = 0; i < this.listRewardTile.Count; i++)
 		{
-			int num = this.listRewardTile[i];
-			MonoSingleton<AppEventManager>.Inst.SendAppEventTileUnlocked(this.periodEvent.ToString(), 0, MonoSingleton<LocalizingStringManager>.Inst.GetLangValue("CAT_NAME_" + num), num);
-			MonoSingleton<TileData>.Inst.SetUnlock(num);
+			int tileIndex = this.listRewardTile[i];
+			MonoSingleton<AppEventManager>.Inst.SendAppEventTileUnlocked(this.periodEvent.ToString(), 0, MonoSingleton<LocalizingStringManager>.Inst.GetLangValue("CAT_NAME_" + tileIndex), tileIndex);
+			MonoSingleton<TileData>.Inst.SetUnlock(tileIndex);
 		}
 		for (int j = 0; j < this.listRewardMusic.Count; j++)
 		{
-			int num2 = this.listRewardMusic[j];
+			int musicIndex = this.listRewardMusic[j];
 			PlayerPrefsX.SetInt(MonoSingleton<AppEventManager>.Inst.KEY_UNLOCKED_SONGS_COUNT, AppEventManager.m_TempBox.UnlockedSongsCount += 1);
-			MonoSingleton<AppEventManager>.Inst.SendAppEventSongUnlocked("Package" + this.periodEvent, 0, MonoSingleton<SongData>.Inst.dicMusic[num2].musicTitle, num2, "Lobby");
-			MonoSingleton<SongData>.Inst.SetLock(num2, false);
+			MonoSingleton<AppEventManager>.Inst.SendAppEventSongUnlocked("Package" + this.periodEvent, 0, MonoSingleton<SongData>.Inst.dicMusic[musicIndex].musicTitle, musicIndex, "Lobby");
+			MonoSingleton<SongData>.Inst.SetLock(musicIndex, false);
 		}
 		if (this.RewardJewelCount > 0)
 		{
 			MonoSingleton<PlayerDataManager>.Inst.IncreaseJewel(this.RewardJewelCount, AppEventManager.EarnedBy.ETC);
 		}
-		UIListMusic[] array = UnityEngine.Object.FindObjectsOfType<UIListMusic>();
-		if (array != null)
+		UIListMusic[] listMusics = UnityEngine.Object.FindObjectsOfType<UIListMusic>();
+		if (listMusics != null)
 		{
-			for (int k = 0; k < array.Length; k++)
+			for (int k = 0; k < listMusics.Length; k++)
 			{
-				array[k].Refresh();
+				listMusics[k].Refresh();
 			}
 		}
 		UIListMusic.likeMusicDirtyChanged = true;
-		int num3 = 0;
-		int.TryParse(MonoSingleton<IAPManager>.Inst.strPriceDollar[this.buyingItemIndex], out num3);
-		MonoSingleton<AppEventManager>.Inst.SendAppEventPurchases(this.RewardJewelCount, (float)num3 / 100f, isFirstPur, (IAPManager.StoreProductType)this.buyingItemIndex);
+		int price = 0;
+		int.TryParse(MonoSingleton<IAPManager>.Inst.strPriceDollar[this.buyingItemIndex], out price);
+		MonoSingleton<AppEventManager>.Inst.SendAppEventPurchases(this.RewardJewelCount, price / 100f, isFirstPur, (IAPManager.StoreProductType)this.buyingItemIndex);
 		if (this.periodEvent == PeriodEvent.Christmas)
 		{
 			SceneLobby sceneLobby = MonoSingleton<SceneControlManager>.Inst.CurrentScene as SceneLobby;
