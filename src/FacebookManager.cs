@@ -29,7 +29,7 @@ public class FacebookManager : MonoSingleton<FacebookManager>
         // launch funnel event is sent.
         if (FB.IsInitialized)
         {
-            MonoSingleton<AppEventManager>.Inst.SendAppEventInitialLaunchFunnel(0, -1, "N/A", -1);
+            MonoSingleton<AppEventManager>.Inst.SendAppEventInitialLaunchFunnel((int)AppEventManager.InitialLaunchFunnelSteps._01AppLaunched, -1, "N/A", -1);
         }
         else
         {

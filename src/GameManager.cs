@@ -126,7 +126,7 @@ public class GameManager : MonoSingleton<GameManager>
         //앱 이벤트 Game Started() , Initial launch funnel(게임 시작) 기록
         AppEventManager.m_TempBox.sessionGamePlayCount++;
         MonoSingleton<AppEventManager>.Inst.SendAppEventGameStarted(MonoSingleton<SongParser>.Inst.curMusic.musicTitle, MonoSingleton<SongParser>.Inst.curMusic.index);
-        MonoSingleton<AppEventManager>.Inst.SendAppEventInitialLaunchFunnel(9);
+        MonoSingleton<AppEventManager>.Inst.SendAppEventInitialLaunchFunnel((int)AppEventManager.InitialLaunchFunnelSteps._98GameStarted);
         MonoSingleton<LocalizingStringManager>.Inst.SetFont(textDesc);
 
         int createTileNum = 6;

@@ -14,12 +14,12 @@ private void Awake()
 {
 textJewelCount.text = "+" + jewelCount;
 // A zero price shows "Free" instead of a dollar amount.
-textJewelPrice.text = (((double)jewelPrice != 0.0) ? ("US$ " + jewelPrice) : "Free");
-if ((bool)textPrevDiscountPrice)
+textJewelPrice.text = ((jewelPrice != 0f) ? ("US$ " + jewelPrice) : "Free");
+if (textPrevDiscountPrice)
 {
 textPrevDiscountPrice.text = textJewelPrice.text;
 }
-if ((bool)textJewelMore)
+if (textJewelMore)
 {
 // The badge is hidden at 0%; otherwise the percent fills the localized format.
 if (morePercent == 0)

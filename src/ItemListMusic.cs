@@ -216,7 +216,7 @@ private void UnlockMusic(bool isReviveForAd)
 {
 PlayerPrefsX.SetInt(MonoSingleton<AppEventManager>.Inst.KEY_UNLOCKED_SONGS_COUNT, ++AppEventManager.m_TempBox.UnlockedSongsCount);
 MonoSingleton<AppEventManager>.Inst.SendAppEventSongUnlocked(isReviveForAd ? "AD" : "Jewel", isReviveForAd ? 0 : music.price, music.musicTitle, music.index, "Lobby");
-MonoSingleton<AppEventManager>.Inst.SendAppEventInitialLaunchFunnel(7, music.index, music.musicTitle, music.index);
+MonoSingleton<AppEventManager>.Inst.SendAppEventInitialLaunchFunnel((int)AppEventManager.InitialLaunchFunnelSteps._08FirstTimeUnlockSong, music.index, music.musicTitle, music.index);
 MonoSingleton<SongData>.Inst.SetLock(music.index, false);
 StartCoroutine(PlayEffectUnlockMusic());
 }

@@ -98,7 +98,6 @@ public class QuestManager : MonoSingleton<QuestManager>
         {
             if (dicQuestSheetDatas[todayQuestData.questDatas[i].index].questClearType == clearType)
             {
-                int param = dicQuestSheetDatas[todayQuestData.questDatas[i].index].Param1;
                 if (todayQuestData.questDatas[i].progress < dicQuestSheetDatas[todayQuestData.questDatas[i].index].Param1)
                 {
                     todayQuestData.questDatas[i].progress = System.Math.Min(dicQuestSheetDatas[todayQuestData.questDatas[i].index].Param1, todayQuestData.questDatas[i].progress + clearCount);

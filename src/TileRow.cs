@@ -60,13 +60,13 @@ public class TileRow : MonoBehaviour
             }
         }
 
-        // The canvas width is split into four lanes centred on zero. With width 800, baseScale is
+        // The canvas width is split into four lanes centred on zero. With width 800, laneWidth is
         // 200, so lanes sit at -300, -100, 100 and 300.
-        float baseScale = MonoSingleton<GameManager>.Inst.GetCanvasScaleWidth() / 4;
+        float laneWidth = MonoSingleton<GameManager>.Inst.GetCanvasScaleWidth() / 4;
 
         for (int i = 0; i < tiles.Count; i++)
         {
-            tiles[i].transform.localPosition = new Vector3(-(baseScale + (baseScale * 0.5F)) + (i * baseScale), 0, 0);
+            tiles[i].transform.localPosition = new Vector3(-(laneWidth + (laneWidth * 0.5F)) + (i * laneWidth), 0, 0);
             touchNumber += tiles[i].SetBaseData(isBonusTile);
         }
 
@@ -168,7 +168,7 @@ public class TileRow : MonoBehaviour
 
     void GameStart(GameManager.GameMode gameMode)
     {
-        MonoSingleton<AppEventManager>.Inst.SendAppEventInitialLaunchFunnel(4,-1, "N/A", -1);
+        MonoSingleton<AppEventManager>.Inst.SendAppEventInitialLaunchFunnel((int)AppEventManager.InitialLaunchFunnelSteps._05TouchedStartTile, -1, "N/A", -1);
 
         MonoSingleton<GameManager>.Inst.OnPressButtonStart(gameMode);
 
@@ -213,8 +213,8 @@ public class TileRow : MonoBehaviour
             buttonStartEndless.SetActive(false);
         }
 
-        var sizeText = buttonStartNormal.transform.GetComponentsInChildren<Text>();
-        foreach (var text in sizeText)
+        var buttonTexts = buttonStartNormal.transform.GetComponentsInChildren<Text>();
+        foreach (var text in buttonTexts)
         {
             text.gameObject.SetActive(true);
         }
@@ -235,8 +235,8 @@ public class TileRow : MonoBehaviour
         buttonStartEndless.SetActive(false);
 
         // Resume hides only the mode label, so the normal button shows without its mode text.
-        var sizeText = buttonStartNormal.transform.GetComponentsInChildren<Text>();
-        foreach (var text in sizeText)
+        var buttonTexts = buttonStartNormal.transform.GetComponentsInChildren<Text>();
+        foreach (var text in buttonTexts)
         {
             if (text.name == "TextMode")
             {

@@ -43,8 +43,8 @@ public class UILobby : MonoBehaviour
 		{
 			if( Input.GetTouch(0).phase == TouchPhase.Began )
 			{
-				// Each new first touch sends funnel step 2.
-				MonoSingleton<AppEventManager>.Inst.SendAppEventInitialLaunchFunnel(2);
+				// Each new first touch sends the first-time-touched funnel step.
+				MonoSingleton<AppEventManager>.Inst.SendAppEventInitialLaunchFunnel((int)AppEventManager.InitialLaunchFunnelSteps._03FirstTimeTouched);
 			}
 		}
 	}

@@ -202,9 +202,9 @@ public class UIManager : MonoSingleton<UIManager>
                 PlayerPrefs.SetInt("PrevSongCount", MonoSingleton<SongData>.Inst.dicMusic.Count);
                 SceneLobby.OpenPopupUpdatedSong = false;
 
-                foreach (Music Data in MonoSingleton<SongData>.Inst.dicMusic.Values)
+                foreach (Music music in MonoSingleton<SongData>.Inst.dicMusic.Values)
                 {
-                    if (Data.Tag == 1)
+                    if (music.Tag == 1)
                     {
                         MonoSingleton<PopupManager>.Inst.Open(PopupType.PopupNewSong); 
                         return true;

@@ -40,7 +40,7 @@ public class UIPopupContinueGame : Popup
 
     private void Start()
     {
-        MonoSingleton<AppEventManager>.Inst.SendAppEventInitialLaunchFunnel(5, -1, "N/A", -1);
+        MonoSingleton<AppEventManager>.Inst.SendAppEventInitialLaunchFunnel((int)AppEventManager.InitialLaunchFunnelSteps._06FirstPlayFinished, -1, "N/A", -1);
 
         adRewardReachedStep = AppEventManager.AdRewardReachedStep.Popup_Opened;
         DecreaseTime();

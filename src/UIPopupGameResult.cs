@@ -58,7 +58,7 @@ public class UIPopupGameResult : Popup {
                                                                     HighScore,
                                                                     MonoSingleton<SongParser>.Inst.curMusic.musicTitle,
                                                                     MonoSingleton<SongParser>.Inst.curMusic.index);
-        MonoSingleton<AppEventManager>.Inst.SendAppEventInitialLaunchFunnel(10);
+        MonoSingleton<AppEventManager>.Inst.SendAppEventInitialLaunchFunnel((int)AppEventManager.InitialLaunchFunnelSteps._99GameEnded);
         MonoSingleton<PlayerDataManager>.Inst.SetPlayCount();
     }
 
@@ -397,7 +397,7 @@ public class UIPopupGameResult : Popup {
                                                                      MonoSingleton<SongData>.Inst.dicMusic[selectedRecommendSongIndex].musicTitle,
                                                                      MonoSingleton<SongData>.Inst.dicMusic[selectedRecommendSongIndex].index,
                                                                      "In-game" );
-        MonoSingleton<AppEventManager>.Inst.SendAppEventInitialLaunchFunnel(7,
+        MonoSingleton<AppEventManager>.Inst.SendAppEventInitialLaunchFunnel((int)AppEventManager.InitialLaunchFunnelSteps._08FirstTimeUnlockSong,
                                                                             MonoSingleton<SongData>.Inst.dicMusic[selectedRecommendSongIndex].index, 
                                                                             MonoSingleton<SongData>.Inst.dicMusic[selectedRecommendSongIndex].musicTitle, 
                                                                             MonoSingleton<SongData>.Inst.dicMusic[selectedRecommendSongIndex].index);

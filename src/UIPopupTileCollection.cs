@@ -70,9 +70,9 @@ public class UIPopupTileCollection : Popup
 
 	public void Refresh()
 	{
-		foreach(var a in dicItemListTiles.Values)
+		foreach(var itemListTile in dicItemListTiles.Values)
 		{
-			a.SetData(a.Index, this);
+			itemListTile.SetData(itemListTile.Index, this);
 		}
 	}
 
