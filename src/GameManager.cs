@@ -497,7 +497,7 @@ public class GameManager : MonoSingleton<GameManager>
 
     void PlayPetSound()
     {
-        SoundSFX.Play((SFXIndex.ClickNote1 + MonoSingleton<TileData>.Inst.dicTileSheetData[MonoSingleton<PlayerDataManager>.Inst.TileIndex].Voice));
+        SoundSFX.Play(SFXIndex.ClickNote1 + MonoSingleton<TileData>.Inst.dicTileSheetData[MonoSingleton<PlayerDataManager>.Inst.TileIndex].Voice);
     }
 
     public float GetDurationOfSingleNote(float bpm)

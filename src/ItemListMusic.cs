@@ -48,8 +48,7 @@ public void SetData(int index, UILobby.TabMenu tabMenu)
 this.index = index;
 listByTabMenu = tabMenu;
 // Removes the icons of an earlier SetData so reused rows don't stack tier icons.
-LayoutElement[] componentsInChildren = iconTier.GetComponentsInChildren<LayoutElement>();
-foreach (LayoutElement layoutElement in componentsInChildren)
+foreach (LayoutElement layoutElement in iconTier.GetComponentsInChildren<LayoutElement>())
 {
 Object.Destroy(layoutElement.gameObject);
 }
@@ -151,8 +150,7 @@ Object.Destroy(objTouchThis);
 }
 private void SetTierIcon(GameObject prefab)
 {
-GameObject obj = Object.Instantiate(prefab, iconTier);
-obj.SetActive(true);
+Object.Instantiate(prefab, iconTier).SetActive(true);
 }
 public void OnPressButtonPlay()
 {
@@ -235,7 +233,7 @@ BtnUnlockAd.SetActive(false);
 BtnUnlockJewel.SetActive(false);
 LockBadge.SetActive(false);
 // If a package popup opened, play starts on its close; otherwise it starts now.
-if (!MonoSingleton<UIManager>.Inst.inAppPackageData.OnEventUnlockMusic((System.Action)OnPressButtonPlay))
+if (!MonoSingleton<UIManager>.Inst.inAppPackageData.OnEventUnlockMusic(OnPressButtonPlay))
 {
 OnPressButtonPlay();
 }

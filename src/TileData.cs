@@ -64,11 +64,11 @@ public class TileData : MonoSingleton<TileData>
         {
             if (tilelock[i] == -1)
             {
-                // Only a saved 0 changes state: it unlocks the skin. Other saved values leave the
+                // Only a saved Free changes state: it unlocks the skin. Other saved values leave the
                 // sheet's lock type.
                 tilelock[i] = (int)listTileSheetData[i].LockType;
             }
-            else if (tilelock[i] == 0)
+            else if (tilelock[i] == (int)TileLockType.Free)
             {
                 listTileSheetData[i].LockType = TileLockType.Free;
             }

@@ -9,19 +9,19 @@ public class TileGameTexture : MonoBehaviour {
 
     public Sprite GetSprite(TileGameTextureType textureType)
     {
-        int type = 0;
+        int spriteIndex = 0;
         // Skins 18 and up use the second sprite set, so both arrays need at least two entries.
         if (MonoSingleton<PlayerDataManager>.Inst.TileIndex >= 18)
         {
-            type = 1;
+            spriteIndex = 1;
         }
 
         switch (textureType)
         {
             case TileGameTextureType.White:
-                return whiteSprites[type];
+                return whiteSprites[spriteIndex];
             case TileGameTextureType.BonusTile:
-                return bonusTileSprites[type];
+                return bonusTileSprites[spriteIndex];
             default:
                 return null;
         }

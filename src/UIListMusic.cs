@@ -89,10 +89,9 @@ public class UIListMusic : MonoBehaviour
 		if (tabMenu == UILobby.TabMenu.Music)
 		{
 			// The music tab updates existing rows in place instead of recreating them.
-			var getList = content.GetComponentsInChildren<ItemListMusic>();
-			foreach (var list in getList)
+			foreach (var item in content.GetComponentsInChildren<ItemListMusic>())
 			{
-				list.SetData(list.Index, tabMenu);
+				item.SetData(item.Index, tabMenu);
 			}
 		}
 		else if (tabMenu == UILobby.TabMenu.Like)
