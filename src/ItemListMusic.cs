@@ -210,10 +210,10 @@ AppEventManager.m_TempBox.jewelCategory = AppEventManager.NeededJewelsForWhat.Un
 MonoSingleton<PlayerDataManager>.Inst.OpenJewelShopPopup(true);
 }
 }
-private void UnlockMusic(bool isReviveForAd)
+private void UnlockMusic(bool isUnlockForAd)
 {
 PlayerPrefsX.SetInt(MonoSingleton<AppEventManager>.Inst.KEY_UNLOCKED_SONGS_COUNT, ++AppEventManager.m_TempBox.UnlockedSongsCount);
-MonoSingleton<AppEventManager>.Inst.SendAppEventSongUnlocked(isReviveForAd ? "AD" : "Jewel", isReviveForAd ? 0 : music.price, music.musicTitle, music.index, "Lobby");
+MonoSingleton<AppEventManager>.Inst.SendAppEventSongUnlocked(isUnlockForAd ? "AD" : "Jewel", isUnlockForAd ? 0 : music.price, music.musicTitle, music.index, "Lobby");
 MonoSingleton<AppEventManager>.Inst.SendAppEventInitialLaunchFunnel((int)AppEventManager.InitialLaunchFunnelSteps._08FirstTimeUnlockSong, music.index, music.musicTitle, music.index);
 MonoSingleton<SongData>.Inst.SetLock(music.index, false);
 StartCoroutine(PlayEffectUnlockMusic());

@@ -118,18 +118,18 @@ public class ItemListTile : MonoBehaviour
 
     void PlayTileSound()
     {
-        SoundSFX.Play((SFXIndex)((int)SFXIndex.Block1 + MonoSingleton<TileData>.Inst.dicTileSheetData[index].Voice));
+        SoundSFX.Play(SFXIndex.Block1 + MonoSingleton<TileData>.Inst.dicTileSheetData[index].Voice);
     }
 
-    void UnlockTile(bool isReviveForAd)
+    void UnlockTile(bool isUnlockForAd)
     {
         MonoSingleton<AppEventManager>.Inst.SendAppEventTileUnlocked(
-            isReviveForAd ? "AD" : "Jewel",
-            isReviveForAd ? 0 : MonoSingleton<TileData>.Inst.dicTileSheetData[index].Price,
+            isUnlockForAd ? "AD" : "Jewel",
+            isUnlockForAd ? 0 : MonoSingleton<TileData>.Inst.dicTileSheetData[index].Price,
             MonoSingleton<LocalizingStringManager>.Inst.GetLangValue("CAT_NAME_" + index),
             index
           );
-        StartCoroutine(waitUnlockEffect(isReviveForAd));
+        StartCoroutine(waitUnlockEffect(isUnlockForAd));
     }
 
     void ChangeLockType(TileData.TileLockType newLockType)
@@ -162,10 +162,10 @@ public class ItemListTile : MonoBehaviour
     {
         MonoSingleton<UIManager>.Inst.DisableEventSystem();
 
-        GameObject post = Instantiate(PrefabUnlockEffect);
-        Destroy(post, 0.85f);
-        post.transform.SetParent(ObjLockByAD.transform.parent, false);
-        post.transform.localPosition = new Vector3(-2.7f, -118.7f, 0);
+        GameObject unlockEffect = Instantiate(PrefabUnlockEffect);
+        Destroy(unlockEffect, 0.85f);
+        unlockEffect.transform.SetParent(ObjLockByAD.transform.parent, false);
+        unlockEffect.transform.localPosition = new Vector3(-2.7f, -118.7f, 0);
         yield return new WaitForSeconds(0.85f);
 
         SoundSFX.Play(SFXIndex.UseJewelInLobby);

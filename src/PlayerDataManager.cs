@@ -433,13 +433,13 @@ public class PlayerDataManager : MonoSingleton<PlayerDataManager>
     /// </summary>
     public int GetDailyBonusRemainCount()
     {
-        string checkFromatString = ObscuredPrefs.GetString("LastDailyBonus", string.Empty);       
+        string lastDailyBonusString = ObscuredPrefs.GetString("LastDailyBonus", string.Empty);       
 
         DateTime lastDailyBonusDateTime = DateTime.Now;
-        if (checkFromatString == string.Empty)
+        if (lastDailyBonusString == string.Empty)
             lastDailyBonusDateTime = DateTime.Now.AddDays(-1);
         else
-            lastDailyBonusDateTime = Convert.ToDateTime(checkFromatString, System.Globalization.CultureInfo.InvariantCulture);
+            lastDailyBonusDateTime = Convert.ToDateTime(lastDailyBonusString, System.Globalization.CultureInfo.InvariantCulture);
 
         if (Utils.IsDifferentDay(lastDailyBonusDateTime))
         {

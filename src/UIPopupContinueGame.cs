@@ -46,14 +46,14 @@ public class UIPopupContinueGame : Popup
         DecreaseTime();
         objReviveNowDesc.SetActive(false);
 
-        foreach(GameObject obj in ObjTierCrown)
+        foreach(GameObject crown in ObjTierCrown)
         {
-            obj.SetActive(false);
+            crown.SetActive(false);
         }
 
-        foreach(GameObject obj in ObjTierStar)
+        foreach(GameObject star in ObjTierStar)
         {
-            obj.SetActive(false);
+            star.SetActive(false);
         }
 
         // The free revive is offered only when no tier is reached yet and no retry has been used;

@@ -199,23 +199,23 @@ public class UIPopupGameResult : Popup {
         else if(listOpenSong.Count > 0)
             randomIndex = listOpenSong[Random.Range(0, listOpenSong.Count)];
 
-        Music music2 = MonoSingleton<SongData>.Inst.dicMusic[randomIndex];
+        Music recommendSong = MonoSingleton<SongData>.Inst.dicMusic[randomIndex];
 
         MonoSingleton<LocalizingStringManager>.Inst.SetFont(textRecommendSongTitle);
-        textRecommendSongTitle.text = music2.musicTitle;
+        textRecommendSongTitle.text = recommendSong.musicTitle;
 
         MonoSingleton<LocalizingStringManager>.Inst.SetFont(textRecommendSongComposer);
-        textRecommendSongComposer.text = music2.musicComposer;
+        textRecommendSongComposer.text = recommendSong.musicComposer;
 
-        if(music2.IsLocked)
+        if(recommendSong.IsLocked)
         {
             ObjRecommendSongBackPlay.SetActive(false);
             ObjRecommendSongBackUnlock.SetActive(true);
 
-            btnRecommedSongUnlockAd.SetActive(music2.price == 0);
-            btnRecommedSongUnlock.SetActive(music2.price != 0);
+            btnRecommedSongUnlockAd.SetActive(recommendSong.price == 0);
+            btnRecommedSongUnlock.SetActive(recommendSong.price != 0);
 
-            if (music2.price == 0)
+            if (recommendSong.price == 0)
             {
                 MonoSingleton<AppEventManager>.Inst.SendAppsFlyerEventRewardADPrompt(AppEventManager.AdPlacement.Song_Unlock);
             }
@@ -230,9 +230,9 @@ public class UIPopupGameResult : Popup {
 
         // These two lines override the button states set in the branches above, so both buttons
         // end up off for an unlocked song.
-        btnRecommedSongUnlock.SetActive(music2.IsLocked && music2.price != 0);
-        btnRecommedSongUnlockAd.SetActive(music2.IsLocked && music2.price == 0);
-        txtRecommendSongPrice.text = music2.price.ToString();
+        btnRecommedSongUnlock.SetActive(recommendSong.IsLocked && recommendSong.price != 0);
+        btnRecommedSongUnlockAd.SetActive(recommendSong.IsLocked && recommendSong.price == 0);
+        txtRecommendSongPrice.text = recommendSong.price.ToString();
         selectedRecommendSongIndex = randomIndex;
     }
 
@@ -341,7 +341,7 @@ public class UIPopupGameResult : Popup {
             // 스타 애니메이션
             for(int i = 0; i <= tier; i++)
             {
-                SoundSFX.Play((SFXIndex)(SFXIndex.ResultPopup_RankIcon_1 + i));
+                SoundSFX.Play(SFXIndex.ResultPopup_RankIcon_1 + i);
                 // 별 티어, 별 출현 이펙트 킨다
                 MonoBehaviour.Instantiate(prefabEffStar, PosStars[i]);
                 yield return new WaitForSeconds(0.3f);
@@ -357,7 +357,7 @@ public class UIPopupGameResult : Popup {
             // index가 0, 1, 2 필요
             for(int i = 0; i <= tier % 3; i++)
             {
-                SoundSFX.Play((SFXIndex)(SFXIndex.ResultPopup_RankIcon_4 + i));
+                SoundSFX.Play(SFXIndex.ResultPopup_RankIcon_4 + i);
                 MonoBehaviour.Instantiate(prefabEffCrown, PosCrowns[i]);
                 yield return new WaitForSeconds(0.3f);
             }
@@ -385,15 +385,15 @@ public class UIPopupGameResult : Popup {
             return;
         }
 
-        MonoSingleton<AdNetworkManager>.Inst.ShowRewardVideoAd(AppEventManager.AdPlacement.Song_Unlock, () => UnlockRecommendSongMusic(isReviveForAd: true));
+        MonoSingleton<AdNetworkManager>.Inst.ShowRewardVideoAd(AppEventManager.AdPlacement.Song_Unlock, () => UnlockRecommendSongMusic(isUnlockForAd: true));
     }
 
-    void UnlockRecommendSongMusic(bool isReviveForAd)
+    void UnlockRecommendSongMusic(bool isUnlockForAd)
     {
         // The pre-increment stores the updated unlock count.
         PlayerPrefsX.SetInt(MonoSingleton<AppEventManager>.Inst.KEY_UNLOCKED_SONGS_COUNT, ++AppEventManager.m_TempBox.UnlockedSongsCount);
-        MonoSingleton<AppEventManager>.Inst.SendAppEventSongUnlocked(isReviveForAd ? "AD" : "Jewel",
-                                                                     isReviveForAd ? 0 : MonoSingleton<SongData>.Inst.dicMusic[selectedRecommendSongIndex].price,
+        MonoSingleton<AppEventManager>.Inst.SendAppEventSongUnlocked(isUnlockForAd ? "AD" : "Jewel",
+                                                                     isUnlockForAd ? 0 : MonoSingleton<SongData>.Inst.dicMusic[selectedRecommendSongIndex].price,
                                                                      MonoSingleton<SongData>.Inst.dicMusic[selectedRecommendSongIndex].musicTitle,
                                                                      MonoSingleton<SongData>.Inst.dicMusic[selectedRecommendSongIndex].index,
                                                                      "In-game" );

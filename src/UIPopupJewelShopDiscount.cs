@@ -44,9 +44,9 @@ public class UIPopupJewelShopDiscount : Popup
 				this.itemNormal[i].textJewelPrice.text = MonoSingleton<IAPManager>.Inst.GetPrettyLocalizedPriceString(product.metadata.localizedPriceString);
 			}
 		}
-		string value = ObscuredPrefs.GetString("LastJewelShopBonus", DateTime.Now.AddDays(-1.0).ToString(System.Globalization.CultureInfo.InvariantCulture));
-		DateTime d = Convert.ToDateTime(value, System.Globalization.CultureInfo.InvariantCulture);
-		if (Utils.IsDifferentDay(d))
+		string lastJewelDateStr = ObscuredPrefs.GetString("LastJewelShopBonus", DateTime.Now.AddDays(-1.0).ToString(System.Globalization.CultureInfo.InvariantCulture));
+		DateTime last = Convert.ToDateTime(lastJewelDateStr, System.Globalization.CultureInfo.InvariantCulture);
+		if (Utils.IsDifferentDay(last))
 		{
 			this.canRecvBonusJewel = true;
 		}
@@ -157,10 +157,10 @@ public class UIPopupJewelShopDiscount : Popup
 			this.canRecvBonusJewel = false;
 			ObscuredPrefs.SetString("LastJewelShopBonus", DateTime.Now.ToString(System.Globalization.CultureInfo.InvariantCulture));
 			MonoSingleton<PlayerDataManager>.Inst.IncreaseJewel(this.BONUS_JEWEL_BY_PRESS_CAT, AppEventManager.EarnedBy.Jewel_Shop_Touch_Cat);
-			UIPopupRewardJewel uIPopupRewardJewel = MonoSingleton<PopupManager>.Inst.Open(PopupType.PopupRewardJewel, null, null, null) as UIPopupRewardJewel;
-			if (uIPopupRewardJewel)
+			UIPopupRewardJewel popupRewardJewel = MonoSingleton<PopupManager>.Inst.Open(PopupType.PopupRewardJewel, null, null, null) as UIPopupRewardJewel;
+			if (popupRewardJewel)
 			{
-				uIPopupRewardJewel.SetData(this.BONUS_JEWEL_BY_PRESS_CAT, UIPopupRewardJewel.ByWhere.ETC);
+				popupRewardJewel.SetData(this.BONUS_JEWEL_BY_PRESS_CAT, UIPopupRewardJewel.ByWhere.ETC);
 			}
 			this.textCurJewel.text = MonoSingleton<PlayerDataManager>.Inst.JewelCount.ToString();
 		}

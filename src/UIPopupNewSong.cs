@@ -11,14 +11,14 @@ public class UIPopupNewSong : Popup
 	private void Start()
 	{
 		this.ObjMainPanel.transform.DOScale(0.4f, 0.4f).From().SetEase(Ease.OutBack);
-		int num = 0;
+		int titleCount = 0;
 		foreach (Music music in MonoSingleton<SongData>.Inst.dicMusic.Values)
 		{
 			if (music.Tag == 1)
 			{
-				MonoSingleton<LocalizingStringManager>.Inst.SetFont(this.TextNewSongTitles[num]);
-				this.TextNewSongTitles[num].text = music.musicTitle;
-				if (++num == 5)
+				MonoSingleton<LocalizingStringManager>.Inst.SetFont(this.TextNewSongTitles[titleCount]);
+				this.TextNewSongTitles[titleCount].text = music.musicTitle;
+				if (++titleCount == 5)
 				{
 					break;
 				}
