@@ -81,12 +81,12 @@ public class UITopMenu : MonoSingleton<UITopMenu>
         }
     }
 
-    public void OnPressButtonSoundOnOff(bool changed)
+    public void OnPressButtonSoundOnOff(bool isOn)
     {
         SoundSFX.Play(SFXIndex.Click);
-        MonoSingleton<PlayerDataManager>.Inst.IsOnSoundEffect = changed;
+        MonoSingleton<PlayerDataManager>.Inst.IsOnSoundEffect = isOn;
         // The SFX flag is the inverse of the toggle: toggle on means offTheSFX is false.
-        SoundManager.Instance.offTheSFX = !changed;
+        SoundManager.Instance.offTheSFX = !isOn;
         MonoSingleton<PlayerDataManager>.Inst.SetOptionSoundOnOff();
     }
 
